@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[System.Serializable]
+public class LinkButton
+{
+	public GUIStyle style;
+	public string link;
+	public LinkButtonTarget target;
+	[HideInInspector]
+	public Rect rect;
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+
+public class RotatingFerry : IFerry {
+	
+	public float rps;
+	public bool clockwise;
+	
+	private Vector3 center;
+	private float radius;
+	private float actAngel;
+	
+	void Start() {
+		Transform cTransform = transform.FindChild("center");
+		if(cTransform != null) {
+			Vector2 vec = new Vector2(cTransform.transform.localPosition.x, cTransform.transform.localPosition.y);
+			center = cTransform.transform.position;
+			// The start angle is measured from the up axis and Vector2.Angle gives 0 to 180
+			// degrees only, so start points left of centre map to the mirrored angle.
+			actAngel = Vector2.Angle(new Vector2(0.0f, 1.0f), vec)*Mathf.Deg2Rad;
+			radius = vec.magnitude;
+		}
+	}
+	
+	void FixedUpdate () {
+		if(Game.GetState() != Game.State.play || !move || Game.paused) { return; }
+		
+		if(clockwise) {
+			// rps is revolutions per second; the angle stays within 0 to 2 pi.
+			actAngel += Time.fixedDeltaTime*(rps*2.0f*Mathf.PI);
+			if(actAngel > 2.0f*Mathf.PI) { actAngel -= 2.0f*Mathf.PI; }
+		}
+		else {
+			actAngel -= Time.fixedDeltaTime*(rps*2.0f*Mathf.PI);
+			if(actAngel < 0.0f) { actAngel += 2.0f*Mathf.PI; }
+		}
+		
+		Vector3 lastPos = transform.position;
+		
+		// Sin on x and cos on y puts angle 0 straight above the centre.
+		transform.position = new Vector3(center.x + Mathf.Sin(actAngel)*radius, center.y + Mathf.Cos(actAngel)*radius, center.z);
+		
+		movement = transform.position - lastPos;
+	}
+}
