@@ -11,13 +11,13 @@ public class CollisionResolver: MonoBehaviour
 {
     private const int MAX_ITERATIONS = 1;
 
-    public enum WORLDPLANE
+    public enum WorkPlane
     {
         XZ,
         XY,
     }
 
-    public static WORLDPLANE WP = WORLDPLANE.XY;
+    public static WorkPlane WP = WorkPlane.XY;
 
     public static bool appIsPlaying = Application.isPlaying;
 
@@ -331,7 +331,7 @@ public class CollisionResolver: MonoBehaviour
 
     public static void DrawRect(Rect rect, float height, float rotation)
     {
-        if(WP == WORLDPLANE.XZ)
+        if(WP == WorkPlane.XZ)
             ToolFunctions.DrawRectXZ(rect, height, rotation);
         else
             ToolFunctions.DrawRectXY(rect, height, rotation);
@@ -339,7 +339,7 @@ public class CollisionResolver: MonoBehaviour
 
     public static void DrawCircle(Vector3 center, float radius)
     {
-        if(WP == WORLDPLANE.XZ)
+        if(WP == WorkPlane.XZ)
             ToolFunctions.DrawCircleXZ(center, radius);
         else
             ToolFunctions.DrawCircleXY(center, radius);

@@ -967,7 +967,7 @@ public class Game : MonoBehaviour {
 		Game.brightness = Mathf.Clamp(Game.brightness + _value, brightnessMin, brightnessMax);
 	}
 
-	public static void AddPowerupType(Powerup.Type _type, bool _collected) {
+	public static void AddPowerupType(Powerup.Type _type, bool _collected = false) {
 		// The array has 9 slots, so every Powerup.Type value must be below 9.
 		instance.numPowerupTypes[(int)_type]++;
 		if (_collected)

@@ -9,3 +9,10 @@ public class LinkButton
 	[HideInInspector]
 	public Rect rect;
 }
+
+public enum LinkButtonTarget {
+	link,
+	archiv,
+	options,
+	rateMyApp
+}

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 public class MainMenu : MonoBehaviour {
 
+	enum Mode { standard, options }
 	public GUIStyle styleLevelButton;
 	public Texture2D texLevelClosed;
 	public List<LevelButton> levelButtons;

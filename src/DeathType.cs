@@ -1,0 +1,8 @@
+public enum DeathType {
+	undef,
+	flame,
+	enemy,
+	weapon,
+	spikes,
+	ironmaiden
+}

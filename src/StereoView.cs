@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class StereoView : MonoBehaviour {
+	public static void DrawScene() {
+	}
+}
