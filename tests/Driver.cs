@@ -36,7 +36,7 @@ public static class Driver
 		if(record == null) {
 			throw new InvalidOperationException("no control " + _text + " on screen:\n" + Run("screen"));
 		}
-		Run("click " + (record.rect.x + record.rect.width * 0.5f).ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + (record.rect.y + record.rect.height * 0.5f).ToString(System.Globalization.CultureInfo.InvariantCulture), "frames 2");
+		Run(FormattableString.Invariant($"click {record.rect.center.x} {record.rect.center.y}"), "frames 2");
 	}
 
 	public static string ToMenu(string _dataPath = null)

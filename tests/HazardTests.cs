@@ -346,4 +346,83 @@ public class HazardTests
 		Assert.True(Until(() => Game.GetState() == Game.State.sectionStatistics, 200));
 		Assert.True(Game.IsSectionFinished(1));
 	}
+
+	[Fact]
+	public void Section1OpensOnceSection0IsFinished()
+	{
+		Driver.ToMenu();
+		Assert.NotNull(Driver.Control("texLevelClosed"));
+		Game.StartSection(0, true);
+		Driver.Run("frames 150");
+		Game.OnSectionComplete();
+		Assert.True(Until(() => Game.GetState() == Game.State.sectionStatistics));
+		Driver.Run("key Escape down", "frames 1", "key Escape up", "frames 150");
+		Assert.Null(Driver.Control("texLevelClosed"));
+		Driver.Click("iconSECTION_2");
+		Driver.Click("styleButtonPlay");
+		Assert.True(Until(() => Game.GetState() == Game.State.play && Game.GetLevelData().id == 2));
+		Assert.Equal(0.0f, Game.GetPumpkin().transform.position.x);
+	}
+
+	[Fact]
+	public void FarFlameStaysDarkAndQuietButStillBurns()
+	{
+		Pumpkin pumpkin = Enter();
+		pumpkin = Put(30.0f, 1.0f);
+		Flame flame = Of<Flame>("Flame");
+		CollisionObject collision = flame.GetComponent<CollisionObject>();
+		Assert.True(Until(() => collision.ignoreCollision));
+		Assert.True(Until(() => !collision.ignoreCollision));
+		Driver.Run("frames 10");
+		Assert.False(flame.transform.FindChild("modell").renderer.enabled);
+		Assert.False(flame.audio.isPlaying);
+		Assert.True(flame.GetDamage() > 0.0f);
+		pumpkin = Put(8.0f, 1.0f);
+		Assert.True(Until(() => collision.ignoreCollision));
+		Assert.True(Until(() => !collision.ignoreCollision));
+		Assert.True(flame.transform.FindChild("modell").renderer.enabled);
+		Assert.True(flame.audio.isPlaying);
+		Assert.Equal("sndLoop", flame.audio.clip.name);
+		Assert.Equal("sndIn", Shot(flame));
+	}
+
+	[Fact]
+	public void HangmanThrowsOnlyAtAPumpkinAboveAndAhead()
+	{
+		Pumpkin pumpkin = Enter();
+		Hangman hangman = Of<Hangman>("Hangman");
+		Animation model = Anim(hangman, "model");
+		Assert.True(Until(() => hangman.transform.position.x > 61.0f, 100));
+		pumpkin = Put(hangman.transform.position.x - 2.0f, 1.0f);
+		Assert.False(Until(() => model.playing == "attack", 30));
+		pumpkin = Put(hangman.transform.position.x + 5.0f, 1.0f);
+		Assert.False(Until(() => model.playing == "attack", 30));
+		pumpkin = Put(hangman.transform.position.x + 2.0f, 1.0f);
+		Assert.True(Until(() => model.playing == "attack", 30));
+	}
+
+	[Fact]
+	public void SkeletonChasesOnlyAPumpkinNearAndAbove()
+	{
+		Pumpkin pumpkin = Enter();
+		Skeleton skeleton = Of<Skeleton>("Skeleton");
+		pumpkin = Put(73.5f, 1.0f);
+		Driver.Run("frames 60");
+		Assert.Equal(70.0f, skeleton.transform.position.x);
+		Assert.Equal("idle", Anim(skeleton, "model").playing);
+		pumpkin = Put(72.0f, 1.0f);
+		Assert.True(Until(() => skeleton.transform.position.x > 70.0f, 60));
+	}
+
+	[Fact]
+	public void ShotKillsTheGhost()
+	{
+		Pumpkin pumpkin = Enter();
+		Ghost ghost = Of<Ghost>("Ghost");
+		pumpkin = Put(90.5f, 1.0f);
+		Assert.True(Until(() => pumpkin.transform.position.y > 1.6f && ghost.transModel.animation.playing != "run", 60));
+		pumpkin.Shoot();
+		Assert.True(Until(() => ghost == null, 60));
+		Assert.Equal(100.0f, pumpkin.health);
+	}
 }

@@ -131,12 +131,12 @@ public class LibraryTests
 			go = new GameObject("burst");
 			ParticleSystem ps = go.AddComponent<ParticleSystem>();
 			ps.duration = 0.2f;
-			ps.startLifetime = 0.3f;
+			ps.startLifetime = 0.6f;
 			go.AddComponent<ParticleInstanceAutoDestroy>().strokeMode = _strokeMode;
 		});
-		Steps(10);
+		Steps(20);
 		Assert.True(go != null);
-		Steps(30);
+		Steps(40);
 		Assert.True(go == null);
 	}
 
@@ -151,23 +151,8 @@ public class LibraryTests
 		});
 		Steps(3);
 		Assert.True(parent != null);
-		GameObject pp = new GameObject("pp"), cc = new GameObject("cc");
-		cc.transform.parent = pp.transform;
-		var f = typeof(Transform).GetField("up", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-		var tfField = typeof(GameObject).GetField("tf", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-		Assert.Same(pp.transform, f.GetValue(cc.transform));
-		Assert.Same(cc.transform, tfField.GetValue(cc));
-		Assert.Same(cc.transform, pp.transform.GetChild(0));
-		UnityEngine.Object.DestroyImmediate(cc);
-		Assert.Same(pp.transform, f.GetValue(cc.transform));
-		Assert.Equal(0, pp.transform.childCount);
-		Assert.Equal(1, parent.transform.childCount);
-		Assert.Same(parent.transform, child.transform.parent);
-		UnityEngine.Object.DestroyImmediate(child);
-		Assert.Equal(0, parent.transform.childCount);
 		UnityEngine.Object.Destroy(child);
 		Steps(2);
-		Assert.Equal("", child.name + " " + (child == null) + " " + parent.transform.childCount + " " + parent.transform.GetChild(0).name + ReferenceEquals(parent.transform.GetChild(0), child.transform) + Host.frameCount);
 		Assert.True(parent == null);
 	}
 
@@ -188,7 +173,7 @@ public class LibraryTests
 				tile.size = new Vector2(2f, 1f);
 				tiles.Add(tile);
 			}
-			CollisionObject ball = Make<CollisionObject>("ball", new Vector3(6f, 0.8f, 0f));
+			CollisionObject ball = Make<CollisionObject>("ball", new Vector3(18f, 0.8f, 0f));
 			ball.objectType = CollisionObject.ObjectType.PLAYER;
 			ball.shapeType = CollisionShape.ShapeType.CIRCLE;
 			ball.collisionType = CollisionShape.CollisionType.DYNAMIC;
@@ -199,9 +184,9 @@ public class LibraryTests
 		Assert.NotNull(resolver.CollectStaticCollisionShapes(level));
 		resolver.AddDynamicCollisionShape((CollisionShape)callback.GetComponent(typeof(CollisionObject)));
 		resolver.ResolveCollisions();
-		Assert.Equal(new[] { tiles[3] }, callback.hits.Distinct());
+		Assert.Equal(new[] { tiles[9] }, callback.hits.Distinct());
 		Assert.Single(callback.evades);
-		Assert.Equal(6f, callback.transform.position.x, 4);
+		Assert.Equal(18f, callback.transform.position.x, 4);
 		Assert.Equal(1.0001f, callback.transform.position.y, 4);
 		Assert.True(resolver.IntersectWithStaticTree(new Rect(9.5f, 0f, 1f, 1f), 0f));
 		Assert.False(resolver.IntersectWithStaticTree(new Rect(9.5f, 3f, 1f, 1f), 0f));

@@ -217,7 +217,7 @@ namespace UnityEngine {
 			if (g != null) foreach (Component c in l) c.dead = c.go.dead = true;
 			_o.dead = true;
 			if (_o is Component) ((Component)_o).go.comps.Remove((Component)_o);
-			if (g != null && g.tf.up != null) g.tf.up.children.Remove(g.tf);
+			if (!(g is null) && !(g.tf.up is null)) g.tf.up.children.Remove(g.tf);
 		}
 
 		static void KillAll() { foreach (GameObject g in objects.ToArray()) if (g.tf.up == null) Kill(g); }
