@@ -6,16 +6,13 @@ public static class Level2
 	public static void Build()
 	{
 		GameObject level = Scenes.NewLevel(2, "bgLevel2");
-		level.GetComponent<LevelData>().death = -6.0f;
 		Scenes.Platform(level, "floor", new Vector3(70.0f, -0.5f, 0.0f), 150.0f, 1.0f);
 		Scenes.Platform(level, "wallLeft", new Vector3(-4.5f, 5.0f, 0.0f), 1.0f, 12.0f);
 		Scenes.Platform(level, "wallRight", new Vector3(144.5f, 5.0f, 0.0f), 1.0f, 12.0f);
 		Scenes.Platform(level, "ledgeFerry", new Vector3(122.0f, 4.0f, 0.0f), 3.0f, 0.5f);
 		Transform root = level.transform;
-		string[] marks = { "flame", "spikes", "spiketrap", "trapspikes", "ironmaiden", "guillotine", "pendulum", "knight", "hangman", "skeleton", "spider", "ghost", "flyer", "spawner", "bouncer", "ferry", "rotatingferry", "goal" };
-		float[] xs = { 8, 14, 20, 26, 32, 38, 44, 50, 60, 70, 78, 86, 94, 104, 110, 116, 126, 136 };
-		for(int i = 0; i < marks.Length; i++) {
-			Art.Make("at_" + marks[i], root, new Vector3(xs[i] - 2.5f, 1.0f, 0.0f));
+		if(puff == null) {
+			Prefabs();
 		}
 
 		GameObject flame = Element(root, "Flame", new Vector3(8.0f, 0.75f, 0.0f), CollisionObject.ObjectType.FLAME, new Vector2(0.8f, 1.5f));
@@ -61,12 +58,6 @@ public static class Level2
 		Sword(knight, "collision_sword_up", new Vector3(0.5f, 1.2f, 0.0f), new Vector2(0.3f, 1.0f), cKnight);
 		Sword(knight, "collision_sword_down", new Vector3(0.8f, -0.5f, 0.0f), new Vector2(0.8f, 0.3f), cKnight);
 
-		GameObject axe = Host.CreatePrefab("HangmanAxe");
-		Shape(axe, CollisionObject.ObjectType.SHOT_ENEMY, new Vector2(0.3f, 0.3f)).collisionType = CollisionShape.CollisionType.DYNAMIC;
-		axe.GetComponent<CollisionObject>().shapeType = CollisionShape.ShapeType.CIRCLE;
-		HangmanAxe cAxe = Add<HangmanAxe>(axe);
-		cAxe.speed = 4.0f; cAxe.gravitation = 2.0f; cAxe.rotSpeedX = 720.0f; cAxe.damageOneTime = 20.0f;
-		Model(axe, "model");
 		GameObject hangman = Element(root, "Hangman", new Vector3(60.0f, 1.0f, 0.0f), CollisionObject.ObjectType.ENEMY, new Vector2(1.0f, 2.0f));
 		Art.Make("target", hangman.transform, new Vector3(4.0f, 0.0f, 0.0f));
 		Hangman cHangman = Add<Hangman>(hangman);
@@ -78,10 +69,6 @@ public static class Level2
 		hangmanModel.animation.GetClip("attack").AddEvent(throwEvent);
 		cHangman.model = hangmanModel.transform;
 		cHangman.boneHand = Art.Make("hand", cHangman.model, new Vector3(0.5f, 1.0f, 0.0f)).transform;
-
-		GameObject puff = Host.CreatePrefab("Puff");
-		puff.AddComponent<ParticleSystem>().duration = 0.5f;
-		puff.AddComponent<ParticleInstanceAutoDestroy>();
 
 		GameObject skeleton = Element(root, "Skeleton", new Vector3(70.0f, 1.0f, 0.0f), CollisionObject.ObjectType.ENEMY, new Vector2(1.0f, 2.0f));
 		Art.Make("border_left", skeleton.transform, new Vector3(-3.0f, 0.0f, 0.0f));
@@ -107,11 +94,7 @@ public static class Level2
 
 		GameObject flyer = Element(root, "FlyingEnemy", new Vector3(94.0f, 2.5f, 0.0f), CollisionObject.ObjectType.ENEMY, new Vector2(0.4f, 0.4f));
 		Art.Make("target", flyer.transform, new Vector3(4.0f, 0.0f, 0.0f));
-		Flyer(flyer, puff).speed = 1.5f;
-		GameObject bat = Host.CreatePrefab("Bat");
-		Shape(bat, CollisionObject.ObjectType.ENEMY, new Vector2(0.4f, 0.4f));
-		FlyingEnemy cBat = Flyer(bat, puff);
-		cBat.speed = 2.0f; cBat.dieOnPumpkinContact = true;
+		Flyer(flyer).speed = 1.5f;
 		GameObject spawner = Art.Make("EnemySpawner", root, new Vector3(104.0f, 2.5f, 0.0f));
 		Art.Make("target", spawner.transform, new Vector3(-8.0f, 0.0f, 0.0f));
 		EnemySpawner cSpawner = spawner.AddComponent<EnemySpawner>();
@@ -135,6 +118,25 @@ public static class Level2
 		GameObject goal = Element(root, "Goal", new Vector3(136.0f, 1.0f, 0.0f), CollisionObject.ObjectType.TRIGGER, new Vector2(1.0f, 2.0f));
 		Add<Trigger>(goal).type = Trigger.Type.goal;
 		Model(goal, "model");
+	}
+
+	static GameObject axe, puff, bat;
+
+	static void Prefabs()
+	{
+		puff = Host.CreatePrefab("Puff");
+		puff.AddComponent<ParticleSystem>().duration = 0.5f;
+		puff.AddComponent<ParticleInstanceAutoDestroy>();
+		axe = Host.CreatePrefab("HangmanAxe");
+		Shape(axe, CollisionObject.ObjectType.SHOT_ENEMY, new Vector2(0.3f, 0.3f)).collisionType = CollisionShape.CollisionType.DYNAMIC;
+		axe.GetComponent<CollisionObject>().shapeType = CollisionShape.ShapeType.CIRCLE;
+		HangmanAxe cAxe = Add<HangmanAxe>(axe);
+		cAxe.speed = 4.0f; cAxe.gravitation = 2.0f; cAxe.rotSpeedX = 720.0f; cAxe.damageOneTime = 20.0f;
+		Model(axe, "model");
+		bat = Host.CreatePrefab("Bat");
+		Shape(bat, CollisionObject.ObjectType.ENEMY, new Vector2(0.4f, 0.4f));
+		FlyingEnemy cBat = Flyer(bat);
+		cBat.speed = 2.0f; cBat.dieOnPumpkinContact = true;
 	}
 
 	static GameObject Element(Transform _root, string _name, Vector3 _position, CollisionObject.ObjectType _type, Vector2 _size)
@@ -233,7 +235,7 @@ public static class Level2
 		weapon.damage = 10.0f;
 	}
 
-	static FlyingEnemy Flyer(GameObject _go, GameObject _puff)
+	static FlyingEnemy Flyer(GameObject _go)
 	{
 		_go.GetComponent<CollisionObject>().shapeType = CollisionShape.ShapeType.CIRCLE;
 		FlyingEnemy flyer = Add<FlyingEnemy>(_go);
@@ -242,8 +244,8 @@ public static class Level2
 		flyer.animationTurn = "turn";
 		flyer.damageOneTime = 10.0f;
 		flyer.hittable = true;
-		flyer.spawnParticles = _puff;
-		flyer.disappearParticles = _puff;
+		flyer.spawnParticles = puff;
+		flyer.disappearParticles = puff;
 		return flyer;
 	}
 }

@@ -16,9 +16,9 @@ public class HazardTests
 
 	static Pumpkin Put(float _x, float _y)
 	{
-		Transform at = Game.GetLevelData().GetChild("at_goal").transform;
-		at.position = new Vector3(_x, _y, 0.0f);
-		Game.GetPumpkin().SetStartPosition(at);
+		GameObject spot = new GameObject("spot");
+		spot.transform.position = new Vector3(_x, _y, 0.0f);
+		Game.GetPumpkin().SetStartPosition(spot.transform);
 		return Game.GetPumpkin();
 	}
 

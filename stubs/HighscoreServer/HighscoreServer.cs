@@ -22,9 +22,9 @@ public class HighscoreServer
 
 	public void Start() {
 		if(File.Exists(file)) {
-			foreach(string _line in File.ReadAllLines(file)) {
-				string[] _f = _line.Split('\t');
-				if(_f.Length == 4) entries.Add(new Entry { section = _f[0], id = _f[1], name = _f[2], points = int.Parse(_f[3]) });
+			foreach(string line in File.ReadAllLines(file)) {
+				string[] f = line.Split('\t');
+				if(f.Length == 4) entries.Add(new Entry { section = f[0], id = f[1], name = f[2], points = int.Parse(f[3]) });
 			}
 		}
 		listener.Start();
@@ -37,32 +37,34 @@ public class HighscoreServer
 
 	private void Serve() {
 		while(true) {
-			HttpListenerContext _context;
-			try { _context = listener.GetContext(); } catch(Exception) { return; }
-			byte[] _body = Encoding.UTF8.GetBytes(Answer(_context.Request));
-			if(_body.Length == 0) _context.Response.StatusCode = 400;
-			_context.Response.OutputStream.Write(_body, 0, _body.Length);
-			_context.Response.Close();
+			HttpListenerContext context;
+			try { context = listener.GetContext(); } catch(Exception) { return; }
+			byte[] body = Encoding.UTF8.GetBytes(Answer(context.Request));
+			if(body.Length == 0) context.Response.StatusCode = 400;
+			context.Response.OutputStream.Write(body, 0, body.Length);
+			context.Response.Close();
 		}
 	}
 
 	private string Answer(HttpListenerRequest _request) {
-		string _section = _request.QueryString["section"], _id = _request.QueryString["id"];
-		if(_section == null || _id == null) return "";
-		Entry _own = entries.Find(e => e.section == _section && e.id == _id);
+		string section = _request.QueryString["section"], id = _request.QueryString["id"];
+		if(section == null || id == null) return "";
+		Entry own = entries.Find(e => e.section == section && e.id == id);
 		if(_request.Url.AbsolutePath.EndsWith("/sethighscore.php")) {
-			int _points;
-			if(_request.QueryString["name"] == null || !int.TryParse(_request.QueryString["points"], out _points)) return "";
-			string _name = string.Join(" ", _request.QueryString["name"].Split('\t', '\r', '\n'));
-			if(_own == null) entries.Add(_own = new Entry { section = _section, id = _id, points = _points });
-			_own.name = _name;
-			_own.points = Math.Max(_own.points, _points);
+			int points;
+			if(_request.QueryString["name"] == null || !int.TryParse(_request.QueryString["points"], out points)) return "";
+			string name = string.Join(" ", _request.QueryString["name"].Split('\t', '\r', '\n'));
+			if(own == null) entries.Add(own = new Entry { section = section, id = id, points = int.MinValue });
+			if(points > own.points) {
+				own.name = name;
+				own.points = points;
+			}
 			File.WriteAllLines(file, entries.Select(e => e.section + "\t" + e.id + "\t" + e.name + "\t" + e.points));
 			return "OK";
 		}
 		if(!_request.Url.AbsolutePath.EndsWith("/gethighscore.php")) return "";
-		IEnumerable<string> _lines = entries.Where(e => e.section == _section).OrderByDescending(e => e.points).Take(100).Select(e => e.name + "\r" + e.points);
-		return string.Join("\n", _lines.Append(_own == null ? "\r0" : _own.name + "\r" + _own.points));
+		IEnumerable<string> lines = entries.Where(e => e.section == section).OrderByDescending(e => e.points).Take(100).Select(e => e.name + "\r" + e.points);
+		return string.Join("\n", lines.Append(own == null ? "\r0" : own.name + "\r" + own.points));
 	}
 }
 

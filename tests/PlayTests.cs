@@ -1,0 +1,48 @@
+using System;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+public class PlayTests
+{
+	static Pumpkin Play()
+	{
+		Driver.ToMenu();
+		Driver.Click("styleButtonPlay");
+		Driver.Click("styleButtonPlay");
+		Assert.True(Until(() => Game.GetState() == Game.State.play));
+		return Game.GetPumpkin();
+	}
+
+	static bool Until(Func<bool> _condition, int _frames = 600)
+	{
+		for(int i = 0; i < _frames && !_condition(); i++) {
+			Driver.Run("frames 1");
+		}
+		return _condition();
+	}
+
+	static void Put(float _x, float _y)
+	{
+		GameObject spot = new GameObject("spot");
+		spot.transform.position = new Vector3(_x, _y, 0.0f);
+		Game.GetPumpkin().SetStartPosition(spot.transform);
+	}
+
+	static int Count(string _text)
+	{
+		return Regex.Matches(Driver.log.ToString(), Regex.Escape(_text)).Count;
+	}
+
+	[Fact]
+	public void Explore()
+	{
+		Pumpkin pumpkin = Play();
+		Put(40.0f, 2.0f);
+		Assert.True(Until(() => pumpkin.dead, 100));
+		Driver.Run("frames 200");
+		Console.WriteLine(Driver.Run("status"));
+		Console.WriteLine(Count("Flurry event Death"));
+		Console.WriteLine(Driver.log.ToString());
+	}
+}
