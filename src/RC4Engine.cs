@@ -20,9 +20,8 @@ public class RC4Engine {
 		int[] s = new int[256];
 		for(int i = 0; i < 256; ++i)
 			s[i] = i;
-		// An empty key adds nothing to the schedule instead of dividing by zero.
 		for(int i = 0, j = 0; i < 256; ++i) {
-			j = (j + s[i] + (key.Length > 0 ? key[i % key.Length] : 0)) & 255;
+			j = (j + s[i] + key[i % key.Length]) & 255;
 			Swap(s, i, j);
 		}
 		char[] result = new char[_text.Length];

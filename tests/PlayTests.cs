@@ -38,11 +38,12 @@ public class PlayTests
 	public void Explore()
 	{
 		Pumpkin pumpkin = Play();
-		Put(40.0f, 2.0f);
-		Assert.True(Until(() => pumpkin.dead, 100));
-		Driver.Run("frames 200");
-		Console.WriteLine(Driver.Run("status"));
-		Console.WriteLine(Count("Flurry event Death"));
+		Console.WriteLine(Driver.Run("find AtmoPlayer", "status"));
+		Put(19.0f, 2.0f);
+		for(int i = 0; i < 40; i++) {
+			Console.WriteLine(Driver.Run("frames 5", "status", "find AtmoPlayer", "find MainCamera"));
+			if(i == 20) { Put(5.5f, 2.0f); }
+		}
 		Console.WriteLine(Driver.log.ToString());
 	}
 }

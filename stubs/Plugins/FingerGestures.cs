@@ -12,7 +12,7 @@ public class FingerGestures : MonoBehaviour
 	public delegate void FingerDragBeginEventHandler(int _fingerIndex, Vector2 _fingerPos, Vector2 _startPos);
 	public delegate void FingerDragMoveEventHandler(int _fingerIndex, Vector2 _fingerPos, Vector2 _delta);
 	public delegate void FingerDragEndEventHandler(int _fingerIndex, Vector2 _fingerPos);
-	public delegate void SwipeEventHandler(Vector2 _startPos, SwipeDirection _direction, float _velocity);
+	public delegate void SwipeEventHandler(Vector2 _startPos, SwipeDirection direction, float _velocity);
 
 	public static event FingerDownEventHandler OnFingerDown;
 	public static event FingerUpEventHandler OnFingerUp;
@@ -27,32 +27,32 @@ public class FingerGestures : MonoBehaviour
 	private Dictionary<int, Finger> fingers = new Dictionary<int, Finger>();
 
 	void Update() {
-		foreach(Touch _touch in Input.touches) {
-			int _id = _touch.fingerId;
-			Vector2 _pos = _touch.position;
-			if(_touch.phase == TouchPhase.Began) {
-				fingers[_id] = new Finger { start = _pos };
-				OnFingerDown?.Invoke(_id, _pos);
+		foreach(Touch touch in Input.touches) {
+			int id = touch.fingerId;
+			Vector2 pos = touch.position;
+			if(touch.phase == TouchPhase.Began) {
+				fingers[id] = new Finger { start = pos };
+				OnFingerDown?.Invoke(id, pos);
 				continue;
 			}
-			Finger _finger;
-			if(!fingers.TryGetValue(_id, out _finger)) continue;
-			_finger.held += Time.deltaTime;
-			Vector2 _moved = _pos - _finger.start;
-			if(_touch.phase == TouchPhase.Moved) {
-				OnFingerMove?.Invoke(_id, _pos);
-				if(!_finger.dragging && _moved.magnitude >= 5.0f) {
-					_finger.dragging = true;
-					OnFingerDragBegin?.Invoke(_id, _pos, _finger.start);
+			Finger finger;
+			if(!fingers.TryGetValue(id, out finger)) continue;
+			finger.held += Time.deltaTime;
+			Vector2 moved = pos - finger.start;
+			if(touch.phase == TouchPhase.Moved) {
+				OnFingerMove?.Invoke(id, pos);
+				if(!finger.dragging && moved.magnitude >= 5.0f) {
+					finger.dragging = true;
+					OnFingerDragBegin?.Invoke(id, pos, finger.start);
 				}
-				if(_finger.dragging) OnFingerDragMove?.Invoke(_id, _pos, _touch.deltaPosition);
-			} else if(_touch.phase == TouchPhase.Ended) {
-				fingers.Remove(_id);
-				OnFingerUp?.Invoke(_id, _pos, _finger.held);
-				if(_finger.dragging) OnFingerDragEnd?.Invoke(_id, _pos);
-				if(_moved.magnitude >= 50.0f) {
-					SwipeDirection _direction = Mathf.Abs(_moved.x) >= Mathf.Abs(_moved.y) ? (_moved.x > 0 ? SwipeDirection.Right : SwipeDirection.Left) : (_moved.y > 0 ? SwipeDirection.Up : SwipeDirection.Down);
-					OnSwipe?.Invoke(_finger.start, _direction, _moved.magnitude / _finger.held);
+				if(finger.dragging) OnFingerDragMove?.Invoke(id, pos, touch.deltaPosition);
+			} else if(touch.phase == TouchPhase.Ended) {
+				fingers.Remove(id);
+				OnFingerUp?.Invoke(id, pos, finger.held);
+				if(finger.dragging) OnFingerDragEnd?.Invoke(id, pos);
+				if(moved.magnitude >= 50.0f) {
+					SwipeDirection direction = Mathf.Abs(moved.x) >= Mathf.Abs(moved.y) ? (moved.x > 0 ? SwipeDirection.Right : SwipeDirection.Left) : (moved.y > 0 ? SwipeDirection.Up : SwipeDirection.Down);
+					OnSwipe?.Invoke(finger.start, direction, moved.magnitude / finger.held);
 				}
 			}
 		}

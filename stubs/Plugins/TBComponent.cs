@@ -19,7 +19,7 @@ public class TBComponent : MonoBehaviour
 	public int FingerIndex { get; set; }
 	public Vector2 FingerPos { get; set; }
 
-	public bool Send(Message _msg) {
+	protected bool Send(Message _msg) {
 		if(!enabled || !_msg.enabled) return false;
 		(_msg.target ? _msg.target : gameObject).SendMessage(_msg.methodName, this);
 		return true;
