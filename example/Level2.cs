@@ -18,7 +18,7 @@ public static class Level2
 		GameObject flame = Element(root, "Flame", new Vector3(8.0f, 0.75f, 0.0f), CollisionObject.ObjectType.FLAME, new Vector2(0.8f, 1.5f));
 		Flame cFlame = Add<Flame>(flame);
 		cFlame.timeHide = 1.5f; cFlame.timeGrow = 0.5f; cFlame.timeStay = 1.5f; cFlame.timeShrink = 0.5f; cFlame.dps = 60.0f;
-		Model(flame, "modell");
+		Scenes.Part(flame, "modell");
 		cFlame.flames = new ParticleEmitter[] { Art.Make("fire", flame.transform, Vector3.zero).AddComponent<ParticleEmitter>() };
 		GameObject glow = Art.Make("projector", flame.transform, new Vector3(0.0f, 0.0f, -1.0f));
 		glow.AddComponent<Projector>().material = new Material("flameGlow");
@@ -28,10 +28,10 @@ public static class Level2
 		GameObject spikes = Element(root, "Spikes", new Vector3(14.0f, 0.25f, 0.0f), CollisionObject.ObjectType.SPIKES, new Vector2(1.5f, 0.5f));
 		spikes.GetComponent<CollisionObject>().collisionType = CollisionShape.CollisionType.STATIC;
 		Add<ISpikes>(spikes).deathPosition = new Vector3(0.0f, 0.6f, 0.0f);
-		Model(spikes, "model");
+		Scenes.Part(spikes, "model");
 
 		GameObject spikeTrap = Element(root, "SpikeTrap", new Vector3(20.0f, 0.25f, 0.0f), CollisionObject.ObjectType.SPIKES, new Vector2(1.5f, 0.5f));
-		Clips(Model(spikeTrap, "model"), "idleup 1 idledown 1 up 0.3 down 0.3");
+		Clips(Scenes.Part(spikeTrap, "model"), "idleup 1 idledown 1 up 0.3 down 0.3");
 		SpikeTrap cSpikeTrap = Add<SpikeTrap>(spikeTrap);
 		cSpikeTrap.timeStay = 1.5f; cSpikeTrap.timeHide = 1.5f; cSpikeTrap.deathPosition = new Vector3(0.0f, 0.6f, 0.0f);
 
@@ -54,7 +54,7 @@ public static class Level2
 		Art.Make("target", knight.transform, new Vector3(4.0f, 0.0f, 0.0f));
 		Knight cKnight = Add<Knight>(knight);
 		cKnight.speed = 1.5f; cKnight.rotationTime = 0.5f; cKnight.damageOneTime = 5.0f;
-		cKnight.knight = Queue(Model(knight, "model"), "run 0.8 turn 0.5 hit 0.5 stunned 1 getup 1").transform;
+		cKnight.knight = Queue(Scenes.Part(knight, "model"), "run 0.8 turn 0.5 hit 0.5 stunned 1 getup 1").transform;
 		Sword(knight, "collision_sword_up", new Vector3(0.5f, 1.2f, 0.0f), new Vector2(0.3f, 1.0f), cKnight);
 		Sword(knight, "collision_sword_down", new Vector3(0.8f, -0.5f, 0.0f), new Vector2(0.8f, 0.3f), cKnight);
 
@@ -62,7 +62,7 @@ public static class Level2
 		Art.Make("target", hangman.transform, new Vector3(4.0f, 0.0f, 0.0f));
 		Hangman cHangman = Add<Hangman>(hangman);
 		cHangman.speed = 1.0f; cHangman.rotationTime = 0.5f; cHangman.damageOneTime = 10.0f; cHangman.prefabAxe = axe;
-		AnimationQueue hangmanModel = Queue(Model(hangman, "model"), "walk 1 idle 1 hit 0.5 stunned 1 getup 1 attack 0.8");
+		AnimationQueue hangmanModel = Queue(Scenes.Part(hangman, "model"), "walk 1 idle 1 hit 0.5 stunned 1 getup 1 attack 0.8");
 		AnimationEvent throwEvent = new AnimationEvent();
 		throwEvent.time = cHangman.throwTime;
 		throwEvent.functionName = "OnEvent";
@@ -76,10 +76,10 @@ public static class Level2
 		Skeleton cSkeleton = Add<Skeleton>(skeleton);
 		cSkeleton.speed = 2.0f; cSkeleton.speedIdle = 0.5f; cSkeleton.turnSpeed = 360.0f; cSkeleton.acceleration = 4.0f;
 		cSkeleton.detectionRange = new Vector2(3.0f, 2.0f); cSkeleton.damageOneTime = 10.0f; cSkeleton.explosion = puff;
-		cSkeleton.model = Queue(Model(skeleton, "model"), "idle 1 walk 1 run 0.6 hit 0.5 stunned 1 getup 1").transform;
+		cSkeleton.model = Queue(Scenes.Part(skeleton, "model"), "idle 1 walk 1 run 0.6 hit 0.5 stunned 1 getup 1").transform;
 
 		GameObject spider = Element(root, "Spider", new Vector3(78.0f, 5.0f, 0.0f), CollisionObject.ObjectType.ENEMY, new Vector2(0.8f, 0.8f));
-		Model(spider, "silk");
+		Scenes.Part(spider, "silk");
 		Clips(Art.Make("animal", spider.transform, new Vector3(0.0f, -0.3f, 0.0f)), "idle 1 die 0.5");
 		Art.Make("ground", spider.transform, new Vector3(0.0f, -5.0f, 0.0f));
 		Spider cSpider = Add<Spider>(spider);
@@ -90,7 +90,7 @@ public static class Level2
 		Ghost cGhost = Add<Ghost>(ghost);
 		cGhost.detectionRange = 4.0f; cGhost.speed = 1.5f; cGhost.turnSpeed = 360.0f; cGhost.damageOneTime = 15.0f;
 		cGhost.dieOnPumpkinContact = true; cGhost.hittable = true; cGhost.particlePrefabObDeath = puff;
-		cGhost.transModel = Clips(Model(ghost, "model"), "idle 1 run 0.6").transform;
+		cGhost.transModel = Clips(Scenes.Part(ghost, "model"), "idle 1 run 0.6").transform;
 
 		GameObject flyer = Element(root, "FlyingEnemy", new Vector3(94.0f, 2.5f, 0.0f), CollisionObject.ObjectType.ENEMY, new Vector2(0.4f, 0.4f));
 		Art.Make("target", flyer.transform, new Vector3(4.0f, 0.0f, 0.0f));
@@ -103,21 +103,21 @@ public static class Level2
 		GameObject bouncer = Element(root, "Bouncer", new Vector3(110.0f, 0.5f, 0.0f), CollisionObject.ObjectType.BOUNCER, new Vector2(1.5f, 1.0f));
 		bouncer.GetComponent<CollisionObject>().bounceFactor = new Vector2(3.0f, 6.0f);
 		Add<Bouncer>(bouncer);
-		Model(bouncer, "model");
+		Scenes.Part(bouncer, "model");
 
 		GameObject ferry = Element(root, "Ferry", new Vector3(118.0f, 0.5f, 0.0f), CollisionObject.ObjectType.WALL, new Vector2(2.0f, 0.4f));
 		Art.Make("target", ferry.transform, new Vector3(0.0f, 3.5f, 0.0f));
 		ferry.AddComponent<Ferry>().speed = 0.25f;
-		Model(ferry, "model");
+		Scenes.Part(ferry, "model");
 		GameObject rotating = Element(root, "RotatingFerry", new Vector3(126.0f, 4.0f, 0.0f), CollisionObject.ObjectType.WALL, new Vector2(2.0f, 0.4f));
 		Art.Make("center", rotating.transform, new Vector3(0.0f, -1.5f, 0.0f));
 		RotatingFerry cRotating = rotating.AddComponent<RotatingFerry>();
 		cRotating.rps = 0.1f; cRotating.clockwise = true;
-		Model(rotating, "model");
+		Scenes.Part(rotating, "model");
 
 		GameObject goal = Element(root, "Goal", new Vector3(136.0f, 1.0f, 0.0f), CollisionObject.ObjectType.TRIGGER, new Vector2(1.0f, 2.0f));
 		Add<Trigger>(goal).type = Trigger.Type.goal;
-		Model(goal, "model");
+		Scenes.Part(goal, "model");
 	}
 
 	static GameObject axe, puff, bat;
@@ -132,7 +132,7 @@ public static class Level2
 		axe.GetComponent<CollisionObject>().shapeType = CollisionShape.ShapeType.CIRCLE;
 		HangmanAxe cAxe = Add<HangmanAxe>(axe);
 		cAxe.speed = 4.0f; cAxe.gravitation = 2.0f; cAxe.rotSpeedX = 720.0f; cAxe.damageOneTime = 20.0f;
-		Model(axe, "model");
+		Scenes.Part(axe, "model");
 		bat = Host.CreatePrefab("Bat");
 		Shape(bat, CollisionObject.ObjectType.ENEMY, new Vector2(0.4f, 0.4f));
 		FlyingEnemy cBat = Flyer(bat);
@@ -164,13 +164,6 @@ public static class Level2
 		T component = _go.AddComponent<T>();
 		Art.Fill(component);
 		return component;
-	}
-
-	static GameObject Model(GameObject _go, string _name)
-	{
-		GameObject model = Art.Make(_name, _go.transform, Vector3.zero);
-		model.AddComponent<Renderer>();
-		return model;
 	}
 
 	static GameObject Clips(GameObject _go, string _clips)
@@ -206,7 +199,7 @@ public static class Level2
 	static TriggerTrap Trap(Transform _root, string _name, float _x, TriggerTrap.TrapType _type, Vector2 _size, string _clips)
 	{
 		GameObject go = Element(_root, _name, new Vector3(_x, _size.y*0.5f, 0.0f), CollisionObject.ObjectType.TRIGGER, _size);
-		Clips(Model(go, "model"), _clips);
+		Clips(Scenes.Part(go, "model"), _clips);
 		Trigger trigger = Add<Trigger>(go);
 		trigger.type = Trigger.Type.trap;
 		trigger.triggerOnce = false;
@@ -220,8 +213,8 @@ public static class Level2
 	static Guillotine Blade(GameObject _go, Vector3 _blade)
 	{
 		Guillotine guillotine = Add<Guillotine>(_go);
-		guillotine.rope = Model(_go, "rope").transform;
-		guillotine.blade = Model(_go, "blade").transform;
+		guillotine.rope = Scenes.Part(_go, "rope").transform;
+		guillotine.blade = Scenes.Part(_go, "blade").transform;
 		guillotine.blade.localPosition = _blade;
 		guillotine.damageOneTime = 100.0f;
 		return guillotine;
@@ -239,7 +232,7 @@ public static class Level2
 	{
 		_go.GetComponent<CollisionObject>().shapeType = CollisionShape.ShapeType.CIRCLE;
 		FlyingEnemy flyer = Add<FlyingEnemy>(_go);
-		flyer.visibleObject = Clips(Model(_go, "model"), "fly 0.6 turn 0.5").transform;
+		flyer.visibleObject = Clips(Scenes.Part(_go, "model"), "fly 0.6 turn 0.5").transform;
 		flyer.animationMove = "fly";
 		flyer.animationTurn = "turn";
 		flyer.damageOneTime = 10.0f;

@@ -198,7 +198,7 @@ public static class Scenes
 		return prefab;
 	}
 
-	static GameObject Part(GameObject _parent, string _name)
+	public static GameObject Part(GameObject _parent, string _name)
 	{
 		GameObject part = Art.Make(_name, _parent.transform, Vector3.zero);
 		part.AddComponent<Renderer>();
@@ -244,7 +244,7 @@ public static class Scenes
 	static void Level0()
 	{
 		GameObject level = NewLevel(0, "bgLevel0");
-		Platform(level, "Floor", new Vector3(10.0f, 0.0f, 0.0f), 40.0f, 1.0f);
+		Platform(level, "Floor", new Vector3(11.5f, 0.0f, 0.0f), 37.0f, 1.0f);
 		Platform(level, "WallLeft", new Vector3(-10.0f, 3.0f, 0.0f), 1.0f, 6.0f);
 		Platform(level, "WallRight", new Vector3(30.0f, 3.0f, 0.0f), 1.0f, 6.0f);
 		Platform(level, "Ledge", new Vector3(16.0f, 4.0f, 0.0f), 4.0f, 0.5f);

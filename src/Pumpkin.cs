@@ -230,6 +230,7 @@ public class Pumpkin : ICollisionCallback
 			if(deathRestartCounter < 0.0f)
 			{
 				Game.RestartLevel();
+				deathRestartCounter = float.MaxValue;
 			}
 			
 			return;
