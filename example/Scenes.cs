@@ -32,7 +32,6 @@ public static class Scenes
 		Game game = global.AddComponent<Game>();
 		global.AddComponent<CollisionResolver>();
 		HUD hud = global.AddComponent<HUD>();
-		global.AddComponent<ScreenOverlay>().texture = Art.Tex("black");
 		Intro intro = global.AddComponent<Intro>();
 		global.AddComponent<AudioSource>();
 		global.AddComponent<FingerGestures>();
@@ -40,6 +39,7 @@ public static class Scenes
 		GameObject menu = Art.Make("Menu", global.transform, Vector3.zero);
 		MainMenu mainMenu = menu.AddComponent<MainMenu>();
 		menu.AddComponent<SectionStatistics>();
+		global.AddComponent<ScreenOverlay>().texture = Art.Tex("black");
 
 		GameObject camera = new GameObject("MainCamera");
 		camera.AddComponent<Camera>().fieldOfView = 60.0f;
