@@ -33,6 +33,7 @@ public static class Level2
 		GameObject spikeTrap = Element(root, "SpikeTrap", new Vector3(20.0f, 0.25f, 0.0f), CollisionObject.ObjectType.SPIKES, new Vector2(1.5f, 0.5f));
 		Clips(Scenes.Part(spikeTrap, "model"), "idleup 1 idledown 1 up 0.3 down 0.3");
 		SpikeTrap cSpikeTrap = Add<SpikeTrap>(spikeTrap);
+		spikeTrap.GetComponent<CollisionObject>().callback = cSpikeTrap;
 		cSpikeTrap.timeStay = 1.5f; cSpikeTrap.timeHide = 1.5f; cSpikeTrap.deathPosition = new Vector3(0.0f, 0.6f, 0.0f);
 
 		TriggerTrap trapSpikes = Trap(root, "TriggerTrapSpikes", 26.0f, TriggerTrap.TrapType.spikes, new Vector2(1.5f, 0.5f), "idledown 1 up 0.3 idleup 1 down 0.3");
