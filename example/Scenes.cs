@@ -77,7 +77,6 @@ public static class Scenes
 
 		mainMenu.levelButtons.Add(Section(0, "SECTION_1", -1));
 		mainMenu.levelButtons.Add(Section(2, "SECTION_2", 0));
-		mainMenu.levelButtons[0].freeSection = true;
 		BonusItem candle = new BonusItem();
 		candle.id = "item_candle";
 		candle.points = 2000;
