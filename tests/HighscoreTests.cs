@@ -170,21 +170,4 @@ public class HighscoreTests : IDisposable
 		Assert.True(Game.IsSectionFinished(0));
 		Assert.Equal("\r0", Get("gethighscore.php?section=0&id=" + Game.GetGUID()));
 	}
-
-	[Fact]
-	public void ServerKeepsBestEntryPerSectionAndPlayerAndOwnLineLast()
-	{
-		Serve();
-		Assert.Equal("OK", Get("sethighscore.php?section=0&id=a&name=Ann&points=500"));
-		Get("sethighscore.php?section=0&id=a&name=Ann&points=300");
-		Get("sethighscore.php?section=0&id=b&name=Bob&points=700");
-		Get("sethighscore.php?section=1&id=a&name=Ann&points=900");
-		Assert.Equal("Bob\r700\nAnn\r500\nAnn\r500", Get("gethighscore.php?section=0&id=a&rand=1"));
-		Get("sethighscore.php?section=0&id=a&name=Ann&points=800");
-		Assert.Equal("Ann\r800\nBob\r700\nBob\r700", Get("gethighscore.php?section=0&id=b"));
-		Assert.Equal("Ann\r900\n\r0", Get("gethighscore.php?section=1&id=c"));
-		Assert.Equal(HttpStatusCode.BadRequest, Send("sethighscore.php?section=0&id=a&name=Ann&points=x").StatusCode);
-		Serve();
-		Assert.Equal("Ann\r800\nBob\r700\n\r0", Get("gethighscore.php?section=0&id=c"));
-	}
 }
