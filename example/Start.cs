@@ -8,6 +8,7 @@ public static class Start
 	public static void Boot(string _dataPath, string _highscoreUrl, int _seed)
 	{
 		Host.Reset();
+		Host.SetScreen(1024, 768);
 		Directory.CreateDirectory(_dataPath);
 		Host.SetPaths(AppContext.BaseDirectory, _dataPath);
 		Host.Seed(_seed);
