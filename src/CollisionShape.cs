@@ -241,9 +241,9 @@ public class CollisionShape : MonoBehaviour
 					pos.y -= this.trans.position.y + this.center.y;
 					localY = pos.y;
 				}
-				// Unrotated rectangles treat the transform plus center point as the minimum
-				// corner; rotated ones always return false.
-				return pos.x >= 0f && pos.x <= this.size.x && localY >= 0f && localY <= this.size.y;
+				// Unrotated rectangles are centred on the transform plus center point, as WRect;
+				// rotated ones always return false.
+				return Mathf.Abs(pos.x) <= 0.5f * this.size.x && Mathf.Abs(localY) <= 0.5f * this.size.y;
 			}
 		}
 		else
@@ -258,8 +258,8 @@ public class CollisionShape : MonoBehaviour
 			{
 				num2 = pos.y - (this.trans.position.y + this.center.y);
 			}
-			// Circles here use size.x as a diameter: within size.x / 2 of the centre.
-			return num * num + num2 * num2 <= 0.25f * this.size.x * this.size.x;
+			// Circles use size.x as the radius, as Radius and WRect.
+			return num * num + num2 * num2 <= this.size.x * this.size.x;
 		}
 		return false;
 	}

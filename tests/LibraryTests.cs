@@ -266,6 +266,44 @@ public class LibraryTests
 	}
 
 	[Fact]
+	public void ShapeIsInsideItsWorldRect()
+	{
+		Host.Reset();
+		CollisionShape rect = Make<CollisionShape>("rect", new Vector3(5f, 5f, 0f));
+		rect.shapeType = CollisionShape.ShapeType.RECT;
+		rect.size = new Vector2(4f, 2f);
+		CollisionShape circle = Make<CollisionShape>("circle", Vector3.zero);
+		circle.shapeType = CollisionShape.ShapeType.CIRCLE;
+		circle.size = new Vector2(2f, 0f);
+		Host.Step();
+		Assert.True(rect.IsInside(new Vector3(3.5f, 4.5f, 0f)));
+		Assert.False(rect.IsInside(new Vector3(6f, 6.5f, 0f)));
+		Assert.True(circle.IsInside(new Vector3(1.5f, 0f, 0f)));
+		Assert.False(circle.IsInside(new Vector3(1.5f, 1.5f, 0f)));
+	}
+
+	[Theory]
+	[InlineData(2.9f, 0f)]
+	[InlineData(2.5f, 0.2071f)]
+	public void RotatedRectIsPushedOnlyWhenOverlapping(float _center, float _push)
+	{
+		Host.Reset();
+		CollisionShape rect = Make<CollisionShape>("rect", new Vector3(_center, _center, 0f));
+		rect.shapeType = CollisionShape.ShapeType.RECT;
+		rect.collisionType = CollisionShape.CollisionType.DYNAMIC;
+		rect.rotation = 45f;
+		rect.size = new Vector2(2f, 2f);
+		CollisionShape other = Make<CollisionShape>("other", new Vector3(1f, 1f, 0f));
+		other.shapeType = CollisionShape.ShapeType.RECT;
+		other.size = new Vector2(2f, 2f);
+		Host.Step();
+		Assert.Equal(_push != 0f, rect.Overlap(other));
+		rect.CalculateEvadeVector(other);
+		rect.ResolveCollision();
+		Assert.Equal(_center + _push, rect.transform.position.x, 3);
+	}
+
+	[Fact]
 	public void Rc4DecryptGivesBackClearText()
 	{
 		string text = "Erste Zeile\nzweite Zeile\r\nÄÖÜ ß € 日本";

@@ -232,9 +232,8 @@ namespace Navigation
 				}
 				if (num2 > num5 || num4 > num3)
 				{
-					// A separating axis means no overlap; result stays -1 only if this is the
-					// first axis.
-					break;
+					// A separating axis means no overlap.
+					return Vector2.zero;
 				}
 				// Overlap on this axis is the smaller of the two one-sided intervals; the least
 				// over all axes is the minimum push.
