@@ -184,7 +184,7 @@ public static class Scenes
 		pumpkin.rotationSpeed = 4.0f;
 		pumpkin.maxRotation = 60.0f;
 		pumpkin.groundTime = new float[] { 0.05f, 0.05f, 0.05f };
-		pumpkin.powerBounceGravityFactor = new float[] { 0.7f, 1.5f, 1.5f };
+		pumpkin.powerBounceGravityFactor = new float[] { 0.7f, 1.5f };
 		pumpkin.minAccelerationForJump = 0.1f;
 		pumpkin.maxAccelerationForJump = 0.5f;
 		pumpkin.healthStart = 100;

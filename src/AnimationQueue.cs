@@ -54,7 +54,9 @@ public class AnimationQueue : MonoBehaviour
 		// next AddAnimation.
 		if (!this.stopped && (this.currentAni == null || !base.animation.IsPlaying(this.currentAni.animName)))
 		{
-			if (this.currentAni != null && this.callback != null)
+			bool finished = this.currentAni != null;
+			this.currentAni = null;
+			if (finished && this.callback != null)
 			{
 				this.callback.OnAnimationFinished(this.currentSet.identifier);
 			}
@@ -78,7 +80,11 @@ public class AnimationQueue : MonoBehaviour
 
 	private void Play(string _id, bool _looped)
 	{
-		this.Play(this.GetSetByIdentifier(_id), _looped);
+		AnimationSet set = this.GetSetByIdentifier(_id);
+		if (set != null)
+		{
+			this.Play(set, _looped);
+		}
 	}
 
 	private void Play(AnimationSet _set, bool _looped)
@@ -133,6 +139,8 @@ public class AnimationQueue : MonoBehaviour
 	{
 		base.animation.Stop();
 		this.currentSet = null;
+		this.currentAni = null;
+		this.currentLooped = false;
 		this.nextSet = null;
 		this.currentSetSkipable = true;
 		this.stopped = true;

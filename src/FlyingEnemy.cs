@@ -59,12 +59,11 @@ public class FlyingEnemy : IEnemy
 			
 			if(child != null)
 			{
-				Vector2 centerDistance = new Vector2(child.transform.localPosition.x,child.transform.localPosition.y);
+				Vector2 centerDistance = new Vector2(transform.position.x - child.transform.position.x,transform.position.y - child.transform.position.y);
 				
 				center		= child.transform.position;
-				// Vector2.Angle is unsigned, so a child on either side of vertical gives the same
-				// start angle.
-				actAngel	= Vector2.Angle(new Vector2(0f,1f),centerDistance)* Mathf.Deg2Rad;
+				// The start angle puts the enemy where it stands, seen from the center.
+				actAngel	= Mathf.Atan2(centerDistance.x, centerDistance.y);
 				radius		= centerDistance.magnitude;
 			}
 

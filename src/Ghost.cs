@@ -65,6 +65,11 @@ public class Ghost : IEnemy
         else if(Game.GetPumpkin().dead)
         {
             transModel.animation.CrossFade("idle", 0.2f);
+            playerDetected = false;
+            if(audio != null)
+            {
+                audio.Stop();
+            }
         }
 
         if (playerDetected)

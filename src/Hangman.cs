@@ -272,9 +272,8 @@ public class Hangman : IEnemy
             {
                 Vector3 direction = Game.GetPumpkin().transform.position - transform.position;
 
-                // Compares a plain distance with the squared maximum, so with 2.0 the reach is 4
-                // units. The player must also be above the enemy.
-                if (direction.y > 0.0f && direction.magnitude < detectionRangeMax * detectionRangeMax)
+                // The player must be within detectionRangeMax and above the enemy.
+                if (direction.y > 0.0f && direction.magnitude < detectionRangeMax)
                 {
                     // Fires only when the player is ahead in the walking direction and more than
                     // detectionRangeMin away along x.
@@ -369,7 +368,7 @@ public class Hangman : IEnemy
 
             collisionObject.ignoreCollision = false;
             stunned = false;
-            move = true;
+            move = transform.FindChild("target") != null;
             waitForGetUp = false;
         }
     }

@@ -18,6 +18,6 @@ public class IFerry : MonoBehaviour {
 	}
 	
 	private void SetActive(bool _active) {
-		move = false;
+		move = _active;
 	}
 }

@@ -257,7 +257,7 @@ public class Knight : IEnemy
 
     public override void OnAnimationFinished(string _animation)
     {
-        if (_animation.CompareTo("getup") == 0)
+        if (_animation.CompareTo("getup") == 0 && transform.FindChild("target") != null)
 		{
 			move = true;
 			waitForGetUp = false;

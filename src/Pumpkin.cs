@@ -297,13 +297,6 @@ public class Pumpkin : ICollisionCallback
 		// fixed delta.
 		float timePortion = Time.fixedDeltaTime * 1.5f;		//1.5f -> fix for slow-down
 		
-		if(mirrorMode > 0.0f)
-		{
-			// Second decrement in the same frame, so mirror mode runs out twice as fast as its
-			// amount in seconds.
-			mirrorMode -= Time.fixedDeltaTime;
-		}
-		
 		if(!levelActive)
 		{
 			// Steering, speed lines and the mirror timer are still updated while the level is
@@ -359,7 +352,7 @@ public class Pumpkin : ICollisionCallback
 			float rememberUp = dir.y;
 			if(dir.y < 0.0f && jump)
 			{
-				dir.y += gravity * powerBounceGravityFactor[jumpStage] * timePortion;
+				dir.y += gravity * powerBounceGravityFactor[0] * timePortion;
 			}
 			else if(dir.y < 0.0f && dribble)
 			{
@@ -601,8 +594,8 @@ public class Pumpkin : ICollisionCallback
 		else if(collisionObject.objectType == CollisionObject.ObjectType.SPIKES || collisionObject.objectType == CollisionObject.ObjectType.IRONMAIDEN)
 		{
 			ISpikes spikes = (ISpikes)collisionObject.GetComponent(typeof(ISpikes));
-			// Spikes deal their dps once per collision callback, with no time scaling.
-			AddHealth(-spikes.dps, collisionObject.objectType == CollisionObject.ObjectType.SPIKES ? DeathType.spikes : DeathType.ironmaiden);
+			// Spikes deal their dps per second of contact; a one-hit trap deals it once.
+			AddHealth(-spikes.dps * ((spikes is TriggerTrap && ((TriggerTrap)spikes).OneHitDamage) ? 1.0f : Time.fixedDeltaTime), collisionObject.objectType == CollisionObject.ObjectType.SPIKES ? DeathType.spikes : DeathType.ironmaiden);
 			
 			if(dead)
 			{
@@ -888,12 +881,14 @@ public class Pumpkin : ICollisionCallback
 			health = 100.0f;
 		}
 		
-		// Every call reaching zero or less calls OnDeath, so continued damage after death restarts
-		// the death sequence.
+		// Only the first call reaching zero or less calls OnDeath.
 		if(health <= 0.0f)
 		{
 			health = 0.0f;
-			OnDeath(_type);
+			if(!dead)
+			{
+				OnDeath(_type);
+			}
 		}
 	}
 	

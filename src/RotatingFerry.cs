@@ -12,11 +12,10 @@ public class RotatingFerry : IFerry {
 	void Start() {
 		Transform cTransform = transform.FindChild("center");
 		if(cTransform != null) {
-			Vector2 vec = new Vector2(cTransform.transform.localPosition.x, cTransform.transform.localPosition.y);
+			Vector2 vec = new Vector2(transform.position.x - cTransform.transform.position.x, transform.position.y - cTransform.transform.position.y);
 			center = cTransform.transform.position;
-			// The start angle is measured from the up axis and Vector2.Angle gives 0 to 180
-			// degrees only, so start points left of centre map to the mirrored angle.
-			actAngel = Vector2.Angle(new Vector2(0.0f, 1.0f), vec)*Mathf.Deg2Rad;
+			// The start angle is measured from the up axis to the ferry, seen from the centre.
+			actAngel = Mathf.Atan2(vec.x, vec.y);
 			radius = vec.magnitude;
 		}
 	}

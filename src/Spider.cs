@@ -107,9 +107,7 @@ public class Spider : IEnemy
             hideCounter = durationHide;
         }
 
-        // _dir was already added above, so each call moves by twice _dir; the retreat check sees
-        // only the first half.
-        actAnimalPosition.y = Mathf.Clamp(actAnimalPosition.y + _dir, posBottom, posTop);
+        actAnimalPosition.y = Mathf.Clamp(actAnimalPosition.y, posBottom, posTop);
 
         float subY = actAnimalPosition.y - posY;
         animal.transform.position = actAnimalPosition;

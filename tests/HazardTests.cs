@@ -32,6 +32,13 @@ public class HazardTests
 		return _owner.transform.FindChild(_child).animation;
 	}
 
+	static GameObject Copy(string _name, Vector3 _position)
+	{
+		GameObject copy = (GameObject)UnityEngine.Object.Instantiate(Host.Find(_name));
+		copy.transform.position = _position;
+		return copy;
+	}
+
 	static bool Until(Func<bool> _condition, int _frames = 600)
 	{
 		for(int i = 0; i < _frames && !_condition(); i++) {
@@ -82,6 +89,8 @@ public class HazardTests
 	{
 		Pumpkin pumpkin = Enter();
 		pumpkin = Put(14.0f, 1.5f);
+		Assert.True(Until(() => pumpkin.health < 100.0f));
+		Assert.Equal(90.0f, pumpkin.health, 3);
 		AssertDeath(pumpkin, "sndDeathSpikes", true);
 		Assert.Equal(new Vector3(14.0f, 0.85f, 0.0f), pumpkin.transform.position);
 		Driver.Run("frames 30");
@@ -219,7 +228,7 @@ public class HazardTests
 		Transform hand = model.transform.FindChild("hand");
 		Assert.Equal(1, hand.childCount);
 		Assert.True(Until(() => hangman.transform.position.x > 61.0f, 100));
-		pumpkin = Put(hangman.transform.position.x + 2.0f, 2.0f);
+		pumpkin = Put(hangman.transform.position.x + 1.5f, 2.0f);
 		Assert.True(Until(() => model.playing == "attack", 60));
 		Assert.True(Until(() => hand.childCount == 0, 30));
 		HangmanAxe axe = (HangmanAxe)UnityEngine.Object.FindObjectOfType(typeof(HangmanAxe));
@@ -395,10 +404,42 @@ public class HazardTests
 		Assert.True(Until(() => hangman.transform.position.x > 61.0f, 100));
 		pumpkin = Put(hangman.transform.position.x - 2.0f, 1.0f);
 		Assert.False(Until(() => model.playing == "attack", 30));
-		pumpkin = Put(hangman.transform.position.x + 5.0f, 1.0f);
+		pumpkin = Put(hangman.transform.position.x + 3.0f, 1.0f);
 		Assert.False(Until(() => model.playing == "attack", 30));
-		pumpkin = Put(hangman.transform.position.x + 2.0f, 1.0f);
+		pumpkin = Put(hangman.transform.position.x + 1.5f, 1.0f);
 		Assert.True(Until(() => model.playing == "attack", 30));
+	}
+
+	[Theory]
+	[InlineData("Knight")]
+	[InlineData("Hangman")]
+	public void EnemyWithoutATargetStaysPutAfterAStun(string _name)
+	{
+		Pumpkin pumpkin = Enter();
+		GameObject enemy = Copy(_name, new Vector3(30.0f, 1.0f, 0.0f));
+		UnityEngine.Object.DestroyImmediate(enemy.transform.FindChild("target").gameObject);
+		Driver.Run("frames 1");
+		((IEnemy)enemy.GetComponent(typeof(IEnemy))).OnCollision(pumpkin.GetComponent<CollisionObject>());
+		Assert.True(Until(() => Anim(enemy.transform, "model").playing == "getup", 200));
+		Driver.Run("frames 100");
+		Assert.Equal(new Vector3(30.0f, 1.0f, 0.0f), enemy.transform.position);
+	}
+
+	[Fact]
+	public void CirclingFerryAndFlyerStartWhereTheyArePlaced()
+	{
+		Enter();
+		GameObject ferry = Copy("RotatingFerry", new Vector3(30.0f, 4.0f, 0.0f));
+		ferry.GetComponent<RotatingFerry>().rps = 0.0f;
+		ferry.transform.FindChild("center").localPosition = new Vector3(1.5f, 1.0f, 0.0f);
+		GameObject flyer = Copy("FlyingEnemy", new Vector3(30.0f, 2.0f, 0.0f));
+		flyer.GetComponent<FlyingEnemy>().mode = FlyingEnemy.FlyMode.clockwise;
+		flyer.GetComponent<FlyingEnemy>().speed = 0.0f;
+		new GameObject("center").transform.parent = flyer.transform;
+		flyer.transform.FindChild("center").position = new Vector3(29.0f, 3.0f, 0.0f);
+		Driver.Run("frames 5");
+		Assert.Equal(0.0f, (ferry.transform.position - new Vector3(30.0f, 4.0f, 0.0f)).magnitude, 3);
+		Assert.Equal(0.0f, (flyer.transform.position - new Vector3(30.0f, 2.0f, 0.0f)).magnitude, 3);
 	}
 
 	[Fact]

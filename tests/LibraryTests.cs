@@ -52,6 +52,40 @@ public class LibraryTests
 		public override Vector3 OnSetEvadePosition(Vector3 _newPosition) { return _newPosition; }
 	}
 
+	public class Finished : IAnimationCallback
+	{
+		public List<string> sets = new List<string>();
+		public override void OnAnimationFinished(string _animation) { sets.Add(_animation); }
+	}
+
+	[Fact]
+	public void AnimationQueueReportsAFinishOnceAndPassesOverWhatIsMissing()
+	{
+		AnimationQueue queue = null;
+		Finished finished = null;
+		Scene(() => {
+			queue = Make<AnimationQueue>("model", Vector3.zero);
+			finished = queue.gameObject.AddComponent<Finished>();
+			foreach(string name in new string[] { "hit", "idle" }) {
+				queue.animation.AddClip(new AnimationClip(name, 0.1f), name);
+				AnimationInstance instance = new AnimationInstance();
+				instance.animName = name;
+				instance.weight = 1;
+				queue.anims.Add(new AnimationSet(name, new AnimationInstance[] { instance }));
+			}
+			queue.SetCallback(finished);
+		});
+		queue.AddAnimation("hit", false);
+		Steps(20);
+		Assert.Equal(new[] { "hit" }, finished.sets);
+		queue.AddAnimation("none", true);
+		queue.AddAnimation("idle", true);
+		Steps(2);
+		queue.StopAnimation();
+		queue.SkipAnimation();
+		Assert.Null(queue.animation.playing);
+	}
+
 	[Fact]
 	public void TapAndLongPressRaiseEventAndSendMessage()
 	{

@@ -152,7 +152,10 @@ public class PlayTests
 		Assert.Equal(2, pumpkin.GetJumpStage());
 		Assert.True(Peak(60) < plain - 0.5f);
 		Assert.Equal(-10.0f, Camera().z, 3);
-		Touch(2, "up", "texBtnDribbleH");
+		Touch(2, "move", "texBtnJump");
+		Driver.Run("frames 40");
+		NoExceptions();
+		Touch(2, "up", "texBtnJumpH");
 		Driver.Run("frames 80");
 		Assert.Equal(0, pumpkin.GetJumpStage());
 	}
@@ -229,7 +232,7 @@ public class PlayTests
 		Assert.True(Until(() => Host.Find("Mirror") == null, 60));
 		Put(14.0f, 2.0f);
 		Assert.True(Moved("key RightArrow down", "frames 30") < -1.0f);
-		Driver.Run("frames 50");
+		Driver.Run("frames 130");
 		Assert.True(Moved("frames 30") > 1.5f);
 		Driver.Run("key RightArrow up");
 		NoExceptions();

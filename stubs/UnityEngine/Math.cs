@@ -85,6 +85,7 @@ namespace UnityEngine {
 		public static float Sin(float _f) { return (float)Math.Sin(_f); }
 		public static float Cos(float _f) { return (float)Math.Cos(_f); }
 		public static float Sqrt(float _f) { return (float)Math.Sqrt(_f); }
+		public static float Atan2(float _y, float _x) { return (float)Math.Atan2(_y, _x); }
 		public static float Clamp(float _value, float _min, float _max) { return _value < _min ? _min : _value > _max ? _max : _value; }
 		public static float Clamp01(float _value) { return Clamp(_value, 0f, 1f); }
 		public static int FloorToInt(float _f) { return (int)Math.Floor(_f); }
