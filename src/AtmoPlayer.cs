@@ -72,6 +72,7 @@ public class AtmoPlayer : MonoBehaviour
 		if(_clip == null)
 		{
 			audio.Stop();
+			nextClip = null;
 			return;
 		}
 

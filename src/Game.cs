@@ -205,18 +205,18 @@ public class Game : MonoBehaviour {
 						break;
 					}
 					case State.death: {
+						// RestartLevel sets nextState to loadingLevel, which must stay pending.
 						RestartLevel();
-						break;
+						state = State.death;
+						return;
 					}
 					case State.showTrigger: {
 	
-						// If the trigger child is missing, GetChild may return null, and then
-						// reading .transform throws before the null check below is reached.
-						Transform levelTrigger = instance.actLevel.GetChild(instance.triggerName).transform;
+						GameObject levelTrigger = instance.actLevel.GetChild(instance.triggerName);
 						if(levelTrigger != null) {
-							Cam.SetFixedPosition(new Vector3(levelTrigger.position.x, levelTrigger.position.y, instance.triggerCamDistance));
+							Cam.SetFixedPosition(new Vector3(levelTrigger.transform.position.x, levelTrigger.transform.position.y, instance.triggerCamDistance));
 						} else {
-							UnityEngine.Debug.LogError("Trigger \"" + instance.triggerLevel.ToString() + "\" in Level \"" + actLevel.id.ToString() + "\" not found!");
+							UnityEngine.Debug.LogError("Trigger \"" + instance.triggerName + "\" in Level \"" + actLevel.id.ToString() + "\" not found!");
 						}
 						break;
 					}
@@ -408,9 +408,9 @@ public class Game : MonoBehaviour {
 						savegame.sections[i].playTime = Convert.ToDouble(values[5]);
 						savegame.sections[i].diamonds = Convert.ToInt32(values[6]);
 						savegame.sections[i].keys = Convert.ToInt32(values[7]);
-						// Save ends every entry with '|', so splitting yields a trailing empty
-						// string, and that empty string is added as an item.
-						string[] items = values[8].Split('|');
+						// Save ends every entry with '|', so the empty string after the last one is
+						// dropped.
+						string[] items = values[8].Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 										 
 						for(int j=0; j<items.Length; ++j) {
 							savegame.sections[i].items.Add(items[j]);
@@ -447,13 +447,13 @@ public class Game : MonoBehaviour {
 						savegame.sections[i].playTime = Convert.ToDouble(values[5]);
 						savegame.sections[i].diamonds = Convert.ToInt32(values[6]);
 						savegame.sections[i].keys = Convert.ToInt32(values[7]);
-						string[] items = values[8].Split('|');
+						string[] items = values[8].Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 										
 						for(int j=0; j<items.Length; ++j) {
 							savegame.sections[i].items.Add(items[j]);
 						}
 										
-						string[] triggers = values[9].Split('|');
+						string[] triggers = values[9].Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 						for(int j=0; j<triggers.Length; ++j) {
 							savegame.sections[i].triggers.Add(triggers[j]);
 						}
@@ -494,13 +494,13 @@ public class Game : MonoBehaviour {
 						savegame.sections[i].playTime = Convert.ToDouble(values[5]);
 						savegame.sections[i].diamonds = Convert.ToInt32(values[6]);
 						savegame.sections[i].keys = Convert.ToInt32(values[7]);
-						string[] items = values[8].Split('|');
+						string[] items = values[8].Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 										
 						for(int j=0; j<items.Length; ++j) {
 							savegame.sections[i].items.Add(items[j]);
 						}
 										
-						string[] triggers = values[9].Split('|');
+						string[] triggers = values[9].Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 						for(int j=0; j<triggers.Length; ++j) {
 							savegame.sections[i].triggers.Add(triggers[j]);
 						}
@@ -542,13 +542,13 @@ public class Game : MonoBehaviour {
 						savegame.sections[i].playTime = Convert.ToDouble(values[5]);
 						savegame.sections[i].diamonds = Convert.ToInt32(values[6]);
 						savegame.sections[i].keys = Convert.ToInt32(values[7]);
-						string[] items = values[8].Split('|');
+						string[] items = values[8].Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 									
 						for(int j=0; j<items.Length; ++j) {
 							savegame.sections[i].items.Add(items[j]);
 						}
 									
-						string[] triggers = values[9].Split('|');
+						string[] triggers = values[9].Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
 						for(int j=0; j<triggers.Length; ++j) {
 							savegame.sections[i].triggers.Add(triggers[j]);
 						}

@@ -183,7 +183,7 @@ public class HUD : MonoBehaviour {
 
 			xShoot = (_steering == 0) ? Game.scaledScreenWidth - usedTexBtnShoot.width - screenBorder.x - offsetJumpButtons.x : screenBorder.x + offsetJumpButtons.x;
 			
-			rectBtnRight = new Rect(Game.scaledScreenWidth - screenBorder.x - texBtnRight.width - texBtnRight.width, y, texBtnRight.width, texBtnRight.height);
+			rectBtnRight = new Rect(Game.scaledScreenWidth - screenBorder.x - offsetSteeringButtons.x - texBtnRight.width, y, texBtnRight.width, texBtnRight.height);
 			rectBtnLeft = new Rect(rectBtnRight.x - spaceBetweenJumpButtons - texBtnLeft.width, y, texBtnLeft.width, texBtnLeft.height);
 		}
 		
@@ -237,12 +237,13 @@ public class HUD : MonoBehaviour {
 		if(Input.GetKeyDown(KeyCode.Escape)) {
 			if(showMenu) {
 				showMenu = false;
+				Game.paused = false;
 			} else {
 				Game.State	state = Game.GetState();
 				
 				if(state == Game.State.play || state == Game.State.death || state == Game.State.showTrigger) {
 					// Escape during play leaves to the main menu. When the menu is open, Escape
-					// only closes it and does not clear Game.paused.
+					// only closes it and continues play.
 					showMenu = false;
 					
 					Game.SetNextState(Game.State.mainMenu);

@@ -23,7 +23,7 @@ public class Intro : MonoBehaviour {
 	private int next = -1;
 	
 	void Start () {
-		buttonRect = new Rect(Game.scaledScreenWidth - styleButton.fixedWidth - offsetButton.y, Game.scaledScreenHeight - styleButton.fixedHeight - offsetButton.y, styleButton.fixedWidth, styleButton.fixedHeight);
+		buttonRect = new Rect(Game.scaledScreenWidth - styleButton.fixedWidth - offsetButton.x, Game.scaledScreenHeight - styleButton.fixedHeight - offsetButton.y, styleButton.fixedWidth, styleButton.fixedHeight);
 		
 		SetPic(0);
 	}

@@ -173,7 +173,7 @@ public class MainMenu : MonoBehaviour {
 	}
 	
 	public void OnDragMove( int _fingerIndex, Vector2 _fingerPos, Vector2 _delta) {
-		if (fingerIndex >= 0) {
+		if (_fingerIndex == fingerIndex) {
 			// The sign is flipped because GUI y grows downward. A drag sets the velocity, and
 			// FixedUpdate then decays it.
 			delta = -_delta.y*sensitivity;
@@ -500,7 +500,8 @@ public class MainMenu : MonoBehaviour {
 				levelButtons[_section].playerPoints = _split[1];
 				// A player who has points is first placed just past the listed rows. If a row
 				// below matches both their name and points, it takes that index instead.
-				if (System.Convert.ToInt32(levelButtons[_section].playerPoints)>0) {
+				int _playerPoints;
+				if (int.TryParse(levelButtons[_section].playerPoints, out _playerPoints) && _playerPoints>0) {
 					levelButtons[_section].playerIndex = _entries.Length-1;
 				} else {
 					levelButtons[_section].playerIndex = -1;
@@ -558,6 +559,7 @@ public class MainMenu : MonoBehaviour {
 		} else {
 			sectionSelected = 0;
 		}
+		_section = sectionSelected;
 		if (Game.GetSectionHighscore(_section).Count < numVisibleHighscores) {
 			levelButtons[_section].maxHighscoreScollingOffline = 0.0f;
 		} else {

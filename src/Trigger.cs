@@ -53,9 +53,7 @@ public class Trigger : ICollisionCallback
 			// With no id set in the editor, one is built from level id and integer position, so
 			// two triggers at the same whole-number spot share an id.
 			if( id == null || id.Length == 0 )
-				{ id = "trigger_" + Game.GetLevelData().id + "_" + ((int)transform.position.x) + "_" + ((int)transform.position.y); }
-			else
-				{ naturalID = true; }
+				{ id = "trigger_" + Game.GetLevelData().id + "_" + ((int)transform.position.x) + "_" + ((int)transform.position.y); naturalID = true; }
 
 			// A once-only trigger already recorded for this level starts out spent and stops
 			// colliding.
@@ -174,8 +172,7 @@ public class Trigger : ICollisionCallback
 					break;
 			}
 			
-			// Only editor-given ids are stored on the player; generated ids are never recorded
-			// here.
+			// Only generated ids are stored on the player here.
 			if( id != null && id.Length > 0 && naturalID == true ) 
 			{
 				if( Game.GetPumpkin() != null )

@@ -78,6 +78,7 @@ public class TriggerTarget : ICollisionCallback
 			// Replay passes false, so no particles or particle sound appear for an effect that
 			// already happened.
 			StartEffect( false );
+			triggered = true;
 		}
 	}
 	

@@ -5,6 +5,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -116,6 +118,28 @@ public class HighscoreTests : IDisposable
 		Assert.Equal(Y("Me"), Y("styleHighscoreHighlight"));
 		Assert.True(Y("Me") > Y("100."));
 		Assert.Null(Driver.Control("101."));
+	}
+
+	[Fact]
+	public void OwnLineWithoutPointsStillShowsTheList()
+	{
+		Menu();
+		HttpListener listener = new HttpListener();
+		listener.Prefixes.Add(Url);
+		listener.Start();
+		Task.Run(() => {
+			try {
+				while(listener.IsListening) {
+					HttpListenerContext context = listener.GetContext();
+					context.Response.OutputStream.Write(Encoding.UTF8.GetBytes("Ann\r300\nMe\r"));
+					context.Response.Close();
+				}
+			} catch(Exception) {
+			}
+		});
+		Assert.True(Until(() => Driver.Control("Ann") != null, 100));
+		Assert.Null(Driver.Control("styleHighscoreHighlight"));
+		listener.Stop();
 	}
 
 	void ReachGoal()

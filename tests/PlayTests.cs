@@ -339,6 +339,10 @@ public class PlayTests
 		Assert.Equal(1, Game.GetLevelData().id);
 		Assert.Equal(2.0f, Game.GetPumpkin().transform.position.x);
 		Assert.Equal(1, Count("Flurry event Death"));
+		pumpkin = Game.GetPumpkin();
+		Game.SetNextState(Game.State.death);
+		Assert.True(Until(() => Game.GetPumpkin() != pumpkin && Game.GetState() == Game.State.play, 300));
+		Assert.Equal(2, Count("Flurry event Death"));
 	}
 
 	[Fact]
@@ -354,8 +358,8 @@ public class PlayTests
 		Assert.True(Until(() => Game.GetState() == Game.State.showTrigger, 60));
 		Assert.True(lever.triggered);
 		Assert.True(Until(() => Game.GetState() == Game.State.play, 200));
-		Game.SetTriggerID(lever.id);
-		Game.SetTriggerID("gate_open");
+		Put(16.0f, 2.0f);
+		Assert.True(Until(() => Game.GetState() == Game.State.sectionStatistics, 200));
 		Game.LoadLevel(1, "FromLevel0");
 		Assert.True(Until(() => Game.GetState() == Game.State.play && Host.Find("Lever") != lever.gameObject, 200));
 		Driver.Run("frames 1");
@@ -363,6 +367,7 @@ public class PlayTests
 		Assert.True(lever.triggered);
 		Assert.True(((CollisionObject)lever.GetComponent(typeof(CollisionObject))).ignoreCollision);
 		Assert.Contains("renderer Gate enabled False", Driver.Run("find Gate"));
+		Assert.False(((TriggerTarget)Host.Find("Gate").GetComponent(typeof(TriggerTarget))).IsActive());
 		Put(6.0f, 2.0f);
 		Driver.Run("frames 60");
 		Assert.Equal(Game.State.play, Game.GetState());

@@ -114,6 +114,9 @@ public class StartTests
 		Assert.True(Game.paused);
 		Driver.Click("Continue");
 		Assert.False(Game.paused);
+		Driver.Run("key F8 down", "frames 1", "key F8 up", "frames 1", "key Escape down", "frames 1", "key Escape up", "frames 1");
+		Assert.Null(Driver.Control("Continue"));
+		Assert.False(Game.paused);
 		Driver.Run("key F8 down", "frames 1", "key F8 up", "frames 1");
 		Assert.True(Game.paused);
 		Driver.Click("Restart");
