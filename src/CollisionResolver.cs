@@ -108,6 +108,12 @@ public class CollisionResolver: MonoBehaviour
 
     public void AddDynamicCollisionShape(CollisionShape shape)
     {
+        if(dynamicCollisionShapes == null)
+            dynamicCollisionShapes = new List<CollisionShape>();
+
+        if (dynamicCollisionShapesAll == null)
+            dynamicCollisionShapesAll = new List<CollisionShape>();
+
         // IndexOf keeps each shape in a list at most once.
         if((shape != null) && (shape.collisionType != CollisionShape.CollisionType.STATIC) && (dynamicCollisionShapesAll.IndexOf(shape) == -1))
             this.dynamicCollisionShapesAll.Add(shape);
