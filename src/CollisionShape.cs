@@ -146,7 +146,7 @@ public class CollisionShape : MonoBehaviour
 		{
 			if (this.shapeType == CollisionShape.ShapeType.RECT)
 			{
-				return 0.70710677f * Mathf.Max(this.size.x, this.size.y);
+				return CollisionShape.HALF_SQRT_2 * Mathf.Max(this.size.x, this.size.y);
 			}
 			return this.size.x;
 		}
@@ -170,31 +170,31 @@ public class CollisionShape : MonoBehaviour
 		if (!this.freezeBoundingRect || (this.boundingRect.width == 0f && this.boundingRect.height == 0f))
 		{
 			Rect rect = default(Rect);
-			float num = Mathf.Sin(0.017453292f * this.rotation);
-			float num2 = Mathf.Cos(0.017453292f * this.rotation);
-			Vector2[] array = new Vector2[4];
+			float sin = Mathf.Sin(Mathf.Deg2Rad * this.rotation);
+			float cos = Mathf.Cos(Mathf.Deg2Rad * this.rotation);
+			Vector2[] corners = new Vector2[4];
 			// Corners relative to the centre, rotated and then enclosed by an axis-aligned box.
-			array[0] = new Vector2(-0.5f * this.size.x, -0.5f * this.size.y);
-			array[1] = new Vector2(0.5f * this.size.x, -0.5f * this.size.y);
-			array[2] = new Vector2(-0.5f * this.size.x, 0.5f * this.size.y);
-			array[3] = new Vector2(0.5f * this.size.x, 0.5f * this.size.y);
-			for (int i = 0; i < array.Length; i++)
+			corners[0] = new Vector2(-0.5f * this.size.x, -0.5f * this.size.y);
+			corners[1] = new Vector2(0.5f * this.size.x, -0.5f * this.size.y);
+			corners[2] = new Vector2(-0.5f * this.size.x, 0.5f * this.size.y);
+			corners[3] = new Vector2(0.5f * this.size.x, 0.5f * this.size.y);
+			for (int i = 0; i < corners.Length; i++)
 			{
-				float num3 = num2 * array[i].x - num * array[i].y;
-				float num4 = num * array[i].x + num2 * array[i].y;
+				float x = cos * corners[i].x - sin * corners[i].y;
+				float y = sin * corners[i].x + cos * corners[i].y;
 				if (i == 0)
 				{
-					rect.xMax = num3;
-					rect.xMin = num3;
-					rect.yMax = num4;
-					rect.yMin = num4;
+					rect.xMax = x;
+					rect.xMin = x;
+					rect.yMax = y;
+					rect.yMin = y;
 				}
 				else
 				{
-					rect.xMin = Mathf.Min(rect.xMin, num3);
-					rect.yMin = Mathf.Min(rect.yMin, num4);
-					rect.xMax = Mathf.Max(rect.xMax, num3);
-					rect.yMax = Mathf.Max(rect.yMax, num4);
+					rect.xMin = Mathf.Min(rect.xMin, x);
+					rect.yMin = Mathf.Min(rect.yMin, y);
+					rect.xMax = Mathf.Max(rect.xMax, x);
+					rect.yMax = Mathf.Max(rect.yMax, y);
 				}
 			}
 			// The transform is fetched here because this can run before Start has set it.
@@ -248,18 +248,18 @@ public class CollisionShape : MonoBehaviour
 		}
 		else
 		{
-			float num = pos.x - (this.trans.position.x + this.center.x);
-			float num2;
+			float dx = pos.x - (this.trans.position.x + this.center.x);
+			float dy;
 			if (CollisionResolver.WP == CollisionResolver.WorkPlane.XZ)
 			{
-				num2 = pos.z - (this.trans.position.z + this.center.y);
+				dy = pos.z - (this.trans.position.z + this.center.y);
 			}
 			else
 			{
-				num2 = pos.y - (this.trans.position.y + this.center.y);
+				dy = pos.y - (this.trans.position.y + this.center.y);
 			}
 			// Circles use size.x as the radius, as Radius and WRect.
-			return num * num + num2 * num2 <= this.size.x * this.size.x;
+			return dx * dx + dy * dy <= this.size.x * this.size.x;
 		}
 		return false;
 	}
@@ -328,18 +328,18 @@ public class CollisionShape : MonoBehaviour
 	/// </summary>
 	public void CalculateEvadeVector(CollisionShape shape)
 	{
-		Vector2 vector = new Vector2(0f, 0f);
+		Vector2 evade = new Vector2(0f, 0f);
 		if (this.shapeType == CollisionShape.ShapeType.RECT)
 		{
-			vector = shape.CalculateEvadeVectorRect(this.WRect, this.rotation);
+			evade = shape.CalculateEvadeVectorRect(this.WRect, this.rotation);
 		}
 		else if (this.shapeType == CollisionShape.ShapeType.CIRCLE)
 		{
-			vector = shape.CalculateEvadeVectorCircle(this.Center, this.Radius);
+			evade = shape.CalculateEvadeVectorCircle(this.Center, this.Radius);
 		}
-		if (this.callback == null || this.callback.OnEvade(shape, vector))
+		if (this.callback == null || this.callback.OnEvade(shape, evade))
 		{
-			this.evadeVector += vector;
+			this.evadeVector += evade;
 		}
 		this.collisionFlag = true;
 	}

@@ -23,12 +23,12 @@ namespace Navigation
 
 		public static bool OverlapCircleCircle(Vector2 center0, float radius0, Vector2 center1, float radius1)
 		{
-			float num = center1.x - center0.x;
-			float num2 = center1.y - center0.y;
-			float num3 = num * num + num2 * num2;
-			float num4 = radius0 + radius1;
-			float num5 = num4 * num4;
-			return num3 <= num5;
+			float dx = center1.x - center0.x;
+			float dy = center1.y - center0.y;
+			float distanceSq = dx * dx + dy * dy;
+			float radiusSum = radius0 + radius1;
+			float radiusSumSq = radiusSum * radiusSum;
+			return distanceSq <= radiusSumSq;
 		}
 
 		public static bool OverlapRectRect(Rect rect0, float rotation0, Rect rect1, float rotation1)
@@ -49,21 +49,21 @@ namespace Navigation
 			CollisionTester.satAxis[3] = CollisionTester.box1[3] - CollisionTester.box1[0];
 			for (int i = 0; i < 4; i++)
 			{
-				float num = Vector2.Dot(CollisionTester.box0[0], CollisionTester.satAxis[i]);
-				float num2 = num;
-				float num3 = Vector2.Dot(CollisionTester.box1[0], CollisionTester.satAxis[i]);
-				float num4 = num3;
+				float min0 = Vector2.Dot(CollisionTester.box0[0], CollisionTester.satAxis[i]);
+				float max0 = min0;
+				float min1 = Vector2.Dot(CollisionTester.box1[0], CollisionTester.satAxis[i]);
+				float max1 = min1;
 				for (int j = 1; j < 4; j++)
 				{
-					float num5 = Vector2.Dot(CollisionTester.box0[j], CollisionTester.satAxis[i]);
-					num = Mathf.Min(num, num5);
-					num2 = Mathf.Max(num2, num5);
-					num5 = Vector2.Dot(CollisionTester.box1[j], CollisionTester.satAxis[i]);
-					num3 = Mathf.Min(num3, num5);
-					num4 = Mathf.Max(num4, num5);
+					float projection = Vector2.Dot(CollisionTester.box0[j], CollisionTester.satAxis[i]);
+					min0 = Mathf.Min(min0, projection);
+					max0 = Mathf.Max(max0, projection);
+					projection = Vector2.Dot(CollisionTester.box1[j], CollisionTester.satAxis[i]);
+					min1 = Mathf.Min(min1, projection);
+					max1 = Mathf.Max(max1, projection);
 				}
 				// A gap on any one axis proves the boxes are apart.
-				if (num > num4 || num3 > num2)
+				if (min0 > max1 || min1 > max0)
 				{
 					return false;
 				}
@@ -79,58 +79,58 @@ namespace Navigation
 			{
 				CollisionTester.RotatePoint(ref center, rect.center, -rotation);
 			}
-			float num = 0f;
-			float num2 = 0f;
+			float offset = 0f;
+			float distanceSq = 0f;
 			if (center.x < rect.xMin)
 			{
-				num = center.x - rect.xMin;
-				num2 += num * num;
+				offset = center.x - rect.xMin;
+				distanceSq += offset * offset;
 			}
 			else if (center.x > rect.xMax)
 			{
-				num = center.x - rect.xMax;
-				num2 += num * num;
+				offset = center.x - rect.xMax;
+				distanceSq += offset * offset;
 			}
 			if (center.y < rect.yMin)
 			{
-				num = center.y - rect.yMin;
-				num2 += num * num;
+				offset = center.y - rect.yMin;
+				distanceSq += offset * offset;
 			}
 			else if (center.y > rect.yMax)
 			{
-				num = center.y - rect.yMax;
-				num2 += num * num;
+				offset = center.y - rect.yMax;
+				distanceSq += offset * offset;
 			}
 			// Squared distance from the centre to the nearest rectangle point, zero when the
 			// centre is inside, compared without a square root.
-			return num2 <= radius * radius;
+			return distanceSq <= radius * radius;
 		}
 
 		public static Vector2 GetEvadeVectorCircleCircle(Vector2 center0, float radius0, Vector2 center1, float radius1)
 		{
-			Vector2 zero = Vector2.zero;
-			float num = center1.x - center0.x;
-			float num2 = center1.y - center0.y;
-			float num3 = num * num + num2 * num2;
+			Vector2 evade = Vector2.zero;
+			float dx = center1.x - center0.x;
+			float dy = center1.y - center0.y;
+			float distanceSq = dx * dx + dy * dy;
 			// Coincident centres give no direction to push along, so a zero vector is returned.
-			if (num3 != 0f)
+			if (distanceSq != 0f)
 			{
-				float num4 = radius0 + radius1;
-				float num5 = num4 * num4;
-				if (num3 <= num5)
+				float radiusSum = radius0 + radius1;
+				float radiusSumSq = radiusSum * radiusSum;
+				if (distanceSq <= radiusSumSq)
 				{
 					// Depth is the sum of radii minus the distance, e.g. radii 1 and 1 at distance
 					// 1.5 give 0.5 plus the offset.
-					float d = num4 - Mathf.Sqrt(num3);
+					float d = radiusSum - Mathf.Sqrt(distanceSq);
 					// Points from the second centre towards the first, so the first shape is
 					// pushed away.
-					zero.x = -num;
-					zero.y = -num2;
-					zero.Normalize();
-					zero *= 0.0001f + d;
+					evade.x = -dx;
+					evade.y = -dy;
+					evade.Normalize();
+					evade *= CollisionTester.EVADE_OFFSET + d;
 				}
 			}
-			return zero;
+			return evade;
 		}
 
 		public static Vector2 GetEvadeVectorCircleRect(Vector2 center, float radius, Rect rect, float rotation)
@@ -139,55 +139,55 @@ namespace Navigation
 			{
 				CollisionTester.RotatePoint(ref center, rect.center, -rotation);
 			}
-			Vector2 zero = Vector2.zero;
+			Vector2 evade = Vector2.zero;
 			Vector2 p;
 			// GetClosestPoint is passed the original rotation after the centre was already rotated
 			// into the rectangle's frame.
 			if (!CollisionTester.GetClosestPoint(center, rect, rotation, out p))
 			{
-				zero.x = center.x - p.x;
-				zero.y = center.y - p.y;
-				float num = zero.x * zero.x + zero.y * zero.y;
-				float num2 = radius * radius;
-				if (num <= num2)
+				evade.x = center.x - p.x;
+				evade.y = center.y - p.y;
+				float distanceSq = evade.x * evade.x + evade.y * evade.y;
+				float radiusSq = radius * radius;
+				if (distanceSq <= radiusSq)
 				{
-					float d = radius - Mathf.Sqrt(num);
-					zero.Normalize();
-					zero *= 0.0001f + d;
+					float d = radius - Mathf.Sqrt(distanceSq);
+					evade.Normalize();
+					evade *= CollisionTester.EVADE_OFFSET + d;
 				}
 				else
 				{
-					zero = Vector2.zero;
+					evade = Vector2.zero;
 				}
 			}
 			else
 			{
 				// Centre inside the rectangle: push out along the axis with the smaller offset
 				// component, adding the radius so the whole circle clears.
-				zero.x = p.x - center.x;
-				zero.y = p.y - center.y;
-				if (Mathf.Abs(zero.x) < Mathf.Abs(zero.y))
+				evade.x = p.x - center.x;
+				evade.y = p.y - center.y;
+				if (Mathf.Abs(evade.x) < Mathf.Abs(evade.y))
 				{
-					if (zero.x > 0f)
+					if (evade.x > 0f)
 					{
-						zero.x += 0.0001f + radius;
+						evade.x += CollisionTester.EVADE_OFFSET + radius;
 					}
 					else
 					{
-						zero.x -= 0.0001f + radius;
+						evade.x -= CollisionTester.EVADE_OFFSET + radius;
 					}
-					zero.y = 0f;
+					evade.y = 0f;
 				}
 				else
 				{
-					zero.x = 0f;
-					if (zero.y > 0f)
+					evade.x = 0f;
+					if (evade.y > 0f)
 					{
-						zero.y += 0.0001f + radius;
+						evade.y += CollisionTester.EVADE_OFFSET + radius;
 					}
 					else
 					{
-						zero.y -= 0.0001f + radius;
+						evade.y -= CollisionTester.EVADE_OFFSET + radius;
 					}
 				}
 			}
@@ -195,9 +195,9 @@ namespace Navigation
 			{
 				// The push was computed in the rectangle's frame and is turned back to world
 				// orientation.
-				CollisionTester.RotateDirection(ref zero, rotation);
+				CollisionTester.RotateDirection(ref evade, rotation);
 			}
-			return zero;
+			return evade;
 		}
 
 		public static Vector2 GetEvadeVectorRectRect(Rect rect0, float rotation0, Rect rect1, float rotation1)
@@ -213,67 +213,67 @@ namespace Navigation
 			CollisionTester.satAxis[2].Normalize();
 			CollisionTester.satAxis[3] = CollisionTester.box1[3] - CollisionTester.box1[0];
 			CollisionTester.satAxis[3].Normalize();
-			int result = -1;
-			float num = 3.40282347E+38f;
+			int bestAxis = -1;
+			float minOverlap = float.MaxValue;
 			for (int i = 0; i < 4; i++)
 			{
-				float num2 = Vector2.Dot(CollisionTester.box0[0], CollisionTester.satAxis[i]);
-				float num3 = num2;
-				float num4 = Vector2.Dot(CollisionTester.box1[0], CollisionTester.satAxis[i]);
-				float num5 = num4;
+				float min0 = Vector2.Dot(CollisionTester.box0[0], CollisionTester.satAxis[i]);
+				float max0 = min0;
+				float min1 = Vector2.Dot(CollisionTester.box1[0], CollisionTester.satAxis[i]);
+				float max1 = min1;
 				for (int j = 1; j < 4; j++)
 				{
-					float num6 = Vector2.Dot(CollisionTester.box0[j], CollisionTester.satAxis[i]);
-					num2 = Mathf.Min(num2, num6);
-					num3 = Mathf.Max(num3, num6);
-					num6 = Vector2.Dot(CollisionTester.box1[j], CollisionTester.satAxis[i]);
-					num4 = Mathf.Min(num4, num6);
-					num5 = Mathf.Max(num5, num6);
+					float projection = Vector2.Dot(CollisionTester.box0[j], CollisionTester.satAxis[i]);
+					min0 = Mathf.Min(min0, projection);
+					max0 = Mathf.Max(max0, projection);
+					projection = Vector2.Dot(CollisionTester.box1[j], CollisionTester.satAxis[i]);
+					min1 = Mathf.Min(min1, projection);
+					max1 = Mathf.Max(max1, projection);
 				}
-				if (num2 > num5 || num4 > num3)
+				if (min0 > max1 || min1 > max0)
 				{
 					// A separating axis means no overlap.
 					return Vector2.zero;
 				}
 				// Overlap on this axis is the smaller of the two one-sided intervals; the least
 				// over all axes is the minimum push.
-				float num7 = num5 - num2;
-				float num8 = num3 - num4;
-				float num9;
-				if (num7 < num8)
+				float overlap0 = max1 - min0;
+				float overlap1 = max0 - min1;
+				float overlap;
+				if (overlap0 < overlap1)
 				{
-					num9 = num7;
+					overlap = overlap0;
 				}
 				else
 				{
-					num9 = num8;
+					overlap = overlap1;
 				}
-				if (num9 < num)
+				if (overlap < minOverlap)
 				{
-					num = num9;
-					result = i;
+					minOverlap = overlap;
+					bestAxis = i;
 				}
 			}
-			if (result != -1)
+			if (bestAxis != -1)
 			{
-				Vector2 vector = CollisionTester.satAxis[result] * num;
-				Vector2 vector2 = rect1.center - rect0.center;
-				float num10 = Vector2.Dot(vector, vector2);
+				Vector2 push = CollisionTester.satAxis[bestAxis] * minOverlap;
+				Vector2 centerOffset = rect1.center - rect0.center;
+				float direction = Vector2.Dot(push, centerOffset);
 				// The push is flipped to point from rect0 towards rect1.
-				if (num10 < 0f)
+				if (direction < 0f)
 				{
-					vector = -vector;
+					push = -push;
 				}
-				return vector;
+				return push;
 			}
 			return Vector2.zero;
 		}
 
 		private static Vector2[] GetPoints(Rect rect, float rotation)
 		{
-			Vector2[] array = new Vector2[4];
-			CollisionTester.GetPoints(array, rect, rotation);
-			return array;
+			Vector2[] points = new Vector2[4];
+			CollisionTester.GetPoints(points, rect, rotation);
+			return points;
 		}
 
 		private static void GetPoints(Vector2[] p, Rect rect, float rotation)
@@ -299,27 +299,26 @@ namespace Navigation
 
 		private static void RotatePoints(Vector2[] point, Vector2 origin, float angle)
 		{
-			// Angles are in degrees; 0.017453292 converts them to radians.
-			float num = Mathf.Sin(0.017453292f * angle);
-			float num2 = Mathf.Cos(0.017453292f * angle);
+			float sin = Mathf.Sin(Mathf.Deg2Rad * angle);
+			float cos = Mathf.Cos(Mathf.Deg2Rad * angle);
 			for (int i = 0; i < point.Length; i++)
 			{
 				point[i] -= origin;
-				float num3 = num2 * point[i].x - num * point[i].y;
-				float num4 = num * point[i].x + num2 * point[i].y;
-				point[i].x = origin.x + num3;
-				point[i].y = origin.y + num4;
+				float x = cos * point[i].x - sin * point[i].y;
+				float y = sin * point[i].x + cos * point[i].y;
+				point[i].x = origin.x + x;
+				point[i].y = origin.y + y;
 			}
 		}
 
 		private static void RotateDirection(ref Vector2 point, float angle)
 		{
-			float num = Mathf.Sin(0.017453292f * angle);
-			float num2 = Mathf.Cos(0.017453292f * angle);
-			float num3 = num2 * point.x - num * point.y;
-			float num4 = num * point.x + num2 * point.y;
-			point.x = num3;
-			point.y = num4;
+			float sin = Mathf.Sin(Mathf.Deg2Rad * angle);
+			float cos = Mathf.Cos(Mathf.Deg2Rad * angle);
+			float x = cos * point.x - sin * point.y;
+			float y = sin * point.x + cos * point.y;
+			point.x = x;
+			point.y = y;
 		}
 	}
 }

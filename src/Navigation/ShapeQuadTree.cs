@@ -50,7 +50,7 @@ namespace Navigation
 		{
 			// Leaves hold at most eight shapes, unless depth 16 is reached, which ends splitting
 			// for shapes that overlap heavily.
-			if (shapes.Count <= 8 || depth >= 16)
+			if (shapes.Count <= ShapeQuadTree.MAX_NODES || depth >= ShapeQuadTree.MAX_DEPTH)
 			{
 				this.shapes = shapes.ToArray();
 			}
@@ -62,53 +62,53 @@ namespace Navigation
 
 		private void Insert(IList<CollisionShape> shapes, int depth)
 		{
-			float num = 0.5f * this.rect.width;
-			float num2 = 0.5f * this.rect.height;
-			List<CollisionShape> list = new List<CollisionShape>();
-			Rect rectA = new Rect(this.rect.xMin, this.rect.yMin, num, num2);
-			List<CollisionShape> list2 = new List<CollisionShape>();
+			float halfWidth = 0.5f * this.rect.width;
+			float halfHeight = 0.5f * this.rect.height;
+			List<CollisionShape> shapesA = new List<CollisionShape>();
+			Rect rectA = new Rect(this.rect.xMin, this.rect.yMin, halfWidth, halfHeight);
+			List<CollisionShape> shapesA2 = new List<CollisionShape>();
 			// The right and top halves take width minus half, so the four children cover the
 			// parent exactly.
-			Rect rectA2 = new Rect(this.rect.xMin + num, this.rect.yMin, this.rect.width - num, num2);
-			List<CollisionShape> list3 = new List<CollisionShape>();
-			Rect rectA3 = new Rect(this.rect.xMin, this.rect.yMin + num2, num, this.rect.height - num2);
-			List<CollisionShape> list4 = new List<CollisionShape>();
-			Rect rectA4 = new Rect(this.rect.xMin + num, this.rect.yMin + num2, this.rect.width - num, this.rect.height - num2);
+			Rect rectA2 = new Rect(this.rect.xMin + halfWidth, this.rect.yMin, this.rect.width - halfWidth, halfHeight);
+			List<CollisionShape> shapesA3 = new List<CollisionShape>();
+			Rect rectA3 = new Rect(this.rect.xMin, this.rect.yMin + halfHeight, halfWidth, this.rect.height - halfHeight);
+			List<CollisionShape> shapesA4 = new List<CollisionShape>();
+			Rect rectA4 = new Rect(this.rect.xMin + halfWidth, this.rect.yMin + halfHeight, this.rect.width - halfWidth, this.rect.height - halfHeight);
 			for (int i = 0; i < shapes.Count; i++)
 			{
 				Rect boundingRect = shapes[i].BoundingRect;
 				if (ToolFunctions.Intersects(rectA, boundingRect))
 				{
-					list.Add(shapes[i]);
+					shapesA.Add(shapes[i]);
 				}
 				if (ToolFunctions.Intersects(rectA3, boundingRect))
 				{
-					list3.Add(shapes[i]);
+					shapesA3.Add(shapes[i]);
 				}
 				if (ToolFunctions.Intersects(rectA2, boundingRect))
 				{
-					list2.Add(shapes[i]);
+					shapesA2.Add(shapes[i]);
 				}
 				if (ToolFunctions.Intersects(rectA4, boundingRect))
 				{
-					list4.Add(shapes[i]);
+					shapesA4.Add(shapes[i]);
 				}
 			}
-			if (list.Count > 0)
+			if (shapesA.Count > 0)
 			{
-				this.child[0] = new ShapeQuadTree(list, rectA, depth + 1);
+				this.child[0] = new ShapeQuadTree(shapesA, rectA, depth + 1);
 			}
-			if (list2.Count > 0)
+			if (shapesA2.Count > 0)
 			{
-				this.child[1] = new ShapeQuadTree(list2, rectA2, depth + 1);
+				this.child[1] = new ShapeQuadTree(shapesA2, rectA2, depth + 1);
 			}
-			if (list3.Count > 0)
+			if (shapesA3.Count > 0)
 			{
-				this.child[2] = new ShapeQuadTree(list3, rectA3, depth + 1);
+				this.child[2] = new ShapeQuadTree(shapesA3, rectA3, depth + 1);
 			}
-			if (list4.Count > 0)
+			if (shapesA4.Count > 0)
 			{
-				this.child[3] = new ShapeQuadTree(list4, rectA4, depth + 1);
+				this.child[3] = new ShapeQuadTree(shapesA4, rectA4, depth + 1);
 			}
 		}
 
@@ -143,10 +143,10 @@ namespace Navigation
 			{
 				if (this.child[i] != null)
 				{
-					ShapeQuadTree shapeQuadTree = this.child[i].TestOverlaps(testShape, testShapeRect, hitShapes);
-					if (shapeQuadTree != null)
+					ShapeQuadTree childResult = this.child[i].TestOverlaps(testShape, testShapeRect, hitShapes);
+					if (childResult != null)
 					{
-						result = shapeQuadTree;
+						result = childResult;
 					}
 				}
 			}
