@@ -89,11 +89,11 @@ public class AnimationQueue : MonoBehaviour
 
 	private void Play(AnimationSet _set, bool _looped)
 	{
-		string text = string.Empty;
-		bool flag = this.currentAni != null;
-		if (flag)
+		string previousAnimName = string.Empty;
+		bool hadPreviousAni = this.currentAni != null;
+		if (hadPreviousAni)
 		{
-			text = this.currentAni.animName;
+			previousAnimName = this.currentAni.animName;
 		}
 		this.currentLooped = _looped;
 		this.currentSet = _set;
@@ -107,7 +107,7 @@ public class AnimationQueue : MonoBehaviour
 		}
 		// Cross-fades only when the previous clip is still playing and the new clip has a positive
 		// fade time.
-		if (flag && base.animation.IsPlaying(text) && this.currentAni.crossFadeSpeed > 0f)
+		if (hadPreviousAni && base.animation.IsPlaying(previousAnimName) && this.currentAni.crossFadeSpeed > 0f)
 		{
 			base.animation.CrossFade(clip.name, this.currentAni.crossFadeSpeed);
 		}

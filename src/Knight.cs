@@ -83,7 +83,7 @@ public class Knight : IEnemy
                 transform.eulerAngles = new Vector3(0.0f, 0.0f, 0.0f);
                 state = State.moveRight;
             }
-            // While running only the lower sword hurts; while turning only the upper one. Line 775
+            // While running only the lower sword hurts; while turning only the upper one. FixedUpdate
             // keeps the two opposite.
             collision_sword_up.ignoreCollision = true;
             collision_sword_down.ignoreCollision = false;

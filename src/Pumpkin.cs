@@ -473,11 +473,11 @@ public class Pumpkin : ICollisionCallback
 	
 		// Assumes every collider the player touches carries a CollisionObject and the component
 		// matching its type.
-		CollisionObject collisionObject = (CollisionObject)_collider.transform.GetComponent(typeof(CollisionObject));
+		CollisionObject collObj = (CollisionObject)_collider.transform.GetComponent(typeof(CollisionObject));
 		
-		if(collisionObject.objectType == CollisionObject.ObjectType.ENEMY || collisionObject.objectType == CollisionObject.ObjectType.SHOT_ENEMY)
+		if(collObj.objectType == CollisionObject.ObjectType.ENEMY || collObj.objectType == CollisionObject.ObjectType.SHOT_ENEMY)
 		{
-			IEnemy enemy = (IEnemy)collisionObject.GetComponent(typeof(IEnemy));
+			IEnemy enemy = (IEnemy)collObj.GetComponent(typeof(IEnemy));
 			
 			// Only hits above 10 play the hit effects, so small damage is silent.
 			if(enemy.damageOneTime > 10)
@@ -494,18 +494,18 @@ public class Pumpkin : ICollisionCallback
 			// false.
 			return true;
 		}
-		else if(collisionObject.objectType == CollisionObject.ObjectType.ENEMY_WEAPON)
+		else if(collObj.objectType == CollisionObject.ObjectType.ENEMY_WEAPON)
 		{
-			Weapon weapon = (Weapon)collisionObject.GetComponent(typeof(Weapon));
+			Weapon weapon = (Weapon)collObj.GetComponent(typeof(Weapon));
 			AddHealth(-weapon.damage, DeathType.weapon);
 			
 			PlayHitEffects();
 			
 			return true;
 		}
-		else if(collisionObject.objectType == CollisionObject.ObjectType.POWERUP)
+		else if(collObj.objectType == CollisionObject.ObjectType.POWERUP)
 		{
-			Powerup powerup = (Powerup)collisionObject.GetComponent(typeof(Powerup));
+			Powerup powerup = (Powerup)collObj.GetComponent(typeof(Powerup));
 			switch(powerup.type)
 			{
 				case Powerup.Type.ENERGY:
@@ -558,9 +558,9 @@ public class Pumpkin : ICollisionCallback
 			// or goal.
 			return false;
 		}
-		else if(collisionObject.objectType == CollisionObject.ObjectType.TRIGGER)
+		else if(collObj.objectType == CollisionObject.ObjectType.TRIGGER)
 		{
-			Trigger trigger = (Trigger)collisionObject.GetComponent(typeof(Trigger));
+			Trigger trigger = (Trigger)collObj.GetComponent(typeof(Trigger));
 			if(trigger != null)
 			{
 				trigger.OnTrigger();
@@ -584,22 +584,22 @@ public class Pumpkin : ICollisionCallback
 			
 			return false;
 		}
-		else if(collisionObject.objectType == CollisionObject.ObjectType.FLAME)
+		else if(collObj.objectType == CollisionObject.ObjectType.FLAME)
 		{
-			Flame flame = (Flame)collisionObject.GetComponent(typeof(Flame));
+			Flame flame = (Flame)collObj.GetComponent(typeof(Flame));
 			AddHealth(-flame.GetDamage(), DeathType.flame);
 			
 			return false;
 		}
-		else if(collisionObject.objectType == CollisionObject.ObjectType.SPIKES || collisionObject.objectType == CollisionObject.ObjectType.IRONMAIDEN)
+		else if(collObj.objectType == CollisionObject.ObjectType.SPIKES || collObj.objectType == CollisionObject.ObjectType.IRONMAIDEN)
 		{
-			ISpikes spikes = (ISpikes)collisionObject.GetComponent(typeof(ISpikes));
+			ISpikes spikes = (ISpikes)collObj.GetComponent(typeof(ISpikes));
 			// Spikes deal their dps per second of contact; a one-hit trap deals it once.
-			AddHealth(-spikes.dps * ((spikes is TriggerTrap && ((TriggerTrap)spikes).OneHitDamage) ? 1.0f : Time.fixedDeltaTime), collisionObject.objectType == CollisionObject.ObjectType.SPIKES ? DeathType.spikes : DeathType.ironmaiden);
+			AddHealth(-spikes.dps * ((spikes is TriggerTrap && ((TriggerTrap)spikes).OneHitDamage) ? 1.0f : Time.fixedDeltaTime), collObj.objectType == CollisionObject.ObjectType.SPIKES ? DeathType.spikes : DeathType.ironmaiden);
 			
 			if(dead)
 			{
-				if(collisionObject.objectType == CollisionObject.ObjectType.SPIKES)
+				if(collObj.objectType == CollisionObject.ObjectType.SPIKES)
 				{
 					// Only plain spikes pin the body; FixedUpdate then keeps it on the pole and
 					// fades the face.
@@ -612,7 +612,7 @@ public class Pumpkin : ICollisionCallback
 				animQueue.StopAnimation();
 				
 				//stop spike animation in case of spike trap
-				SpikeTrap spiketrap = (SpikeTrap)collisionObject.GetComponent(typeof(SpikeTrap));
+				SpikeTrap spiketrap = (SpikeTrap)collObj.GetComponent(typeof(SpikeTrap));
 				if(spiketrap != null)
 				{
 					spiketrap.StopAnimation();
@@ -620,7 +620,7 @@ public class Pumpkin : ICollisionCallback
 			}
 			else
 			{
-				TriggerTrap triggerTrap = (TriggerTrap)collisionObject.GetComponent(typeof(TriggerTrap));
+				TriggerTrap triggerTrap = (TriggerTrap)collObj.GetComponent(typeof(TriggerTrap));
 				
 				PlayHitEffects();
 				

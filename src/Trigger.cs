@@ -202,7 +202,7 @@ public class Trigger : ICollisionCallback
 		// check for target
 		if( _target == null )
 		{
-			GameObject go = (GameObject) GameObject.Find( triggerTarget );
+			GameObject go = GameObject.Find( triggerTarget );
 			
 			if( go == null )
 			{ 
